@@ -1,0 +1,42 @@
+using System;
+using Amf;
+
+public class GiftVO: BaseData
+{
+	public string request_id;
+	public UserVO sender;
+    public string name;
+	public string label;
+	public string label_long;
+    public int quantity;
+	public bool accepted;
+
+	public double timestamp;
+	public double localTimeCounterFinish;
+
+	public double max_quantity;
+	public double cooldown;
+	public bool countdown;
+
+    public GiftVO()
+    {
+    }
+
+    protected override void fillData(Amf3Object data)
+    {
+        label = (string)data["label"];
+
+		label = label.ToLower();
+        
+		if (data["quantity"] != null)
+		{
+			quantity = (int)data["quantity"];
+		}
+		else
+		{
+			quantity = 0;
+		}
+			
+		this.timestamp = Convert.ToDouble(data["timestamp"]);
+    }
+}
