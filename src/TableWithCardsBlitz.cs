@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// Lays out the card table, forwards card hover events as CardSelected and answers move and
 /// game-over questions by delegating to TableCardsContainerBlitz.
 /// </summary>
-public class TableWithCardsBlitz : MonoBehaviour
+public class TableWithCardsBlitz : TableWithCards
 {
 	public GameObject table_cards_container;
 	public GameObject card_cont_pf;

@@ -1,0 +1,6 @@
+public class MainCardProperties
+{
+	public int color;
+	public string face;
+	public bool highlight_mode;
+}

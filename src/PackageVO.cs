@@ -1,0 +1,9 @@
+public class PackageVO
+{
+	public int id;
+	public int currency;
+
+	public PackageVO()
+	{
+	}
+}

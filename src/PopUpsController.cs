@@ -1,0 +1,5 @@
+/// <summary>
+/// The map's pop-up controller.
+/// </summary>
+public class PopUpsController : PopUpsControllerBase {
+}

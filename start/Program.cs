@@ -1,0 +1,201 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// The start: does the engine's and the game loader's part. It fills the models from the game
+/// server stand-in's login answer, builds the map scene, then reads typed commands from standard
+/// input, one a line, and prints what they do.
+/// </summary>
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		OpenScene("map", null);
+		string line;
+		while ((line = System.Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0)
+			{
+				continue;
+			}
+			System.Console.WriteLine("> " + line);
+			if (line == "quit")
+			{
+				break;
+			}
+			Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+		}
+	}
+
+	/// <summary>Starts a scene afresh: the engine is emptied, the login answer read again.</summary>
+	public static void OpenScene(string scene, string faces)
+	{
+		Engine.Reset();
+		GameLoader.Login();
+		if (scene == "blitz")
+		{
+			TableWithCardsBlitz table = BlitzScene.Build(faces.Split(','));
+			table.CardSelected += card => System.Console.WriteLine("CardSelected " + card.name + " " + card.getFace());
+		}
+		else
+		{
+			MapScene.Build();
+		}
+	}
+
+	private static void Run(string[] words)
+	{
+		string command = words[0];
+		if (command == "wait" && words.Length > 1)
+		{
+			Engine.RunSeconds(Number(words[1]));
+		}
+		else if (command == "state")
+		{
+			System.Console.WriteLine(State());
+		}
+		else if (command == "show")
+		{
+			GameObject target = words.Length > 1 ? Target(words[1]) : null;
+			if (words.Length == 1 || target != null)
+			{
+				System.Console.Write(Show(target));
+			}
+		}
+		else if (command == "scene" && words.Length > 1 && (words[1] == "map" || (words[1] == "blitz" && words.Length > 2)))
+		{
+			OpenScene(words[1], words.Length > 2 ? words[2] : null);
+		}
+		else if ((command == "click" || command == "dblclick") && words.Length > 1)
+		{
+			GameObject target = Target(words[1]);
+			if (target != null)
+			{
+				if (command == "dblclick")
+				{
+					target.SendMessage("OnDoubleClick");
+				}
+				else
+				{
+					Press(target, 0f);
+				}
+			}
+		}
+		else if (command == "hold" && words.Length > 2)
+		{
+			GameObject target = Target(words[1]);
+			if (target != null)
+			{
+				Press(target, Number(words[2]));
+			}
+		}
+		else if (command == "send" && words.Length > 2)
+		{
+			GameObject target = Target(words[1]);
+			if (target != null)
+			{
+				target.SendMessage(words[2], words.Length > 3 ? words[3] : null);
+			}
+		}
+		else
+		{
+			System.Console.WriteLine("commands: wait S | click NAME | hold NAME S | dblclick NAME | send NAME METHOD [ARG] | show [NAME] | state | scene map | scene blitz FACES | quit");
+		}
+	}
+
+	/// <summary>The UI kit's press, release and click; a hold keeps the press for the given seconds.</summary>
+	public static void Press(GameObject target, float seconds)
+	{
+		target.SendMessage("OnPress", true);
+		Engine.RunSeconds(Math.Max(seconds, Engine.FrameTime));
+		target.SendMessage("OnPress", false);
+		target.SendMessage("OnClick");
+	}
+
+	private static GameObject Target(string name)
+	{
+		GameObject target = GameObject.Find(name);
+		if (target == null)
+		{
+			System.Console.WriteLine("no active object named " + name);
+		}
+		return target;
+	}
+
+	private static float Number(string text)
+	{
+		return float.Parse(text, CultureInfo.InvariantCulture);
+	}
+
+	public static string State()
+	{
+		PlayerVO player = PlayerModel.Instance.player;
+		return "player " + player.username + " (" + player.user_id + ")" +
+			"\nlives " + player.lives + "/" + player.life_slots +
+			" next life at " + ChronoModel.Instance.life_refill_time + " unlimited " + ChronoModel.Instance.unlimited_lifes_time +
+			" time " + ((int)ChronoModel.Instance.current_time) +
+			"\ncash " + player.cash + " coins " + player.coins +
+			"\nlevel " + player.current_level + " max " + player.max_level + " stars " + player.overall_stars +
+			"\nlevel in play " + LevelModel.Instance.current_level +
+			(LevelModel.Instance.level != null ? " mode " + LevelModel.Instance.level.mode : string.Empty);
+	}
+
+	/// <summary>The active hierarchy: names, label texts, sprite names, textures and tints.</summary>
+	public static string Show(GameObject from)
+	{
+		StringBuilder text = new StringBuilder();
+		if (from != null)
+		{
+			Show(from, 0, text);
+		}
+		else
+		{
+			foreach (GameObject root in Engine.Roots.Where(r => r.activeSelf))
+			{
+				Show(root, 0, text);
+			}
+		}
+		return text.ToString();
+	}
+
+	private static void Show(GameObject go, int indent, StringBuilder text)
+	{
+		text.Append(new string(' ', indent * 2)).Append(go.name);
+		foreach (UIWidget w in go.GetComponents<UIWidget>())
+		{
+			if (w is UILabel)
+			{
+				text.Append(" label=\"").Append(((UILabel)w).text).Append('"');
+			}
+			if (w is UISprite)
+			{
+				text.Append(" sprite=").Append(((UISprite)w).spriteName);
+			}
+			if (w is UITexture && ((UITexture)w).mainTexture != null)
+			{
+				text.Append(" texture=").Append(((UITexture)w).mainTexture.name);
+			}
+			if (!w.enabled)
+			{
+				text.Append(" (off)");
+			}
+			if (w.color != Color.white)
+			{
+				text.Append(" color=").Append(w.color);
+			}
+		}
+		text.Append('\n');
+		for (int i = 0; i < go.transform.childCount; i++)
+		{
+			GameObject child = go.transform.GetChild(i).gameObject;
+			if (child.activeSelf)
+			{
+				Show(child, indent + 1, text);
+			}
+		}
+	}
+}
