@@ -10,7 +10,7 @@ public class PopUpsControllerBase : MonoBehaviour {
 	public AudioSource  Audio_Source;
 
 	/// <summary>
-	/// Set around sounds that play while the game is paused.
+	/// Cards raise it around the sounds they play through Audio_Source.
 	/// </summary>
 	[HideInInspector]
 	public bool         enableFakeAudio;
@@ -20,12 +20,13 @@ public class PopUpsControllerBase : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Activates the child panel named id and sends it "Show".
+	/// Activates the child panel named id and sends it "Show"; panels without a Show of their own
+	/// just appear.
 	/// </summary>
 	public void ShowPanel(string id) {
 		GameObject panel = transform.Find(id).gameObject;
 		NGUITools.SetActive(panel, true);
-		panel.SendMessage("Show");
+		panel.SendMessage("Show", null, SendMessageOptions.DontRequireReceiver);
 	}
 
 	public void ShowPanel(ClickSenderEvent cse) {

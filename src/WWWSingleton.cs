@@ -46,6 +46,7 @@ public class WWWSingleton : MonoBehaviour
 		if(!string.IsNullOrEmpty(path) && File.Exists(path))
 		{
 			texture = new Texture2D(2, 2);
+			texture.name = Path.GetFileNameWithoutExtension(path);
 			if(!texture.LoadImage(File.ReadAllBytes(path)))
 			{
 				texture = null;

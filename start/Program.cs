@@ -72,12 +72,12 @@ public static class Program
 		}
 		else if ((command == "click" || command == "dblclick") && words.Length > 1)
 		{
-			GameObject target = Target(words[1]);
+			GameObject target = Touched(words[1]);
 			if (target != null)
 			{
 				if (command == "dblclick")
 				{
-					target.SendMessage("OnDoubleClick");
+					target.SendMessage("OnDoubleClick", null, SendMessageOptions.DontRequireReceiver);
 				}
 				else
 				{
@@ -87,7 +87,7 @@ public static class Program
 		}
 		else if (command == "hold" && words.Length > 2)
 		{
-			GameObject target = Target(words[1]);
+			GameObject target = Touched(words[1]);
 			if (target != null)
 			{
 				Press(target, Number(words[2]));
@@ -110,10 +110,23 @@ public static class Program
 	/// <summary>The UI kit's press, release and click; a hold keeps the press for the given seconds.</summary>
 	public static void Press(GameObject target, float seconds)
 	{
-		target.SendMessage("OnPress", true);
+		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		Engine.RunSeconds(Math.Max(seconds, Engine.FrameTime));
-		target.SendMessage("OnPress", false);
-		target.SendMessage("OnClick");
+		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+	}
+
+	/// <summary>Like the UI camera, a click reaches no object whose collider is off.</summary>
+	private static GameObject Touched(string name)
+	{
+		GameObject target = Target(name);
+		Collider collider = target == null ? null : target.GetComponent<Collider>();
+		if (collider != null && !collider.enabled)
+		{
+			System.Console.WriteLine(name + " takes no clicks now");
+			return null;
+		}
+		return target;
 	}
 
 	private static GameObject Target(string name)

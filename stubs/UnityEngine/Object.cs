@@ -109,6 +109,8 @@ namespace UnityEngine
 		}
 	}
 
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
 	[AttributeUsage(AttributeTargets.Field)]
 	public class HideInInspector : Attribute
 	{
@@ -253,7 +255,7 @@ namespace UnityEngine
 		/// <summary>
 		/// Calls the named method, whatever its access, on every MonoBehaviour of this object.
 		/// </summary>
-		public void SendMessage(string methodName, object value = null)
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool received = false;
 			foreach (Component c in components.ToList())
@@ -263,7 +265,7 @@ namespace UnityEngine
 					received |= Engine.CallMethod(c, methodName, value, true);
 				}
 			}
-			if (!received)
+			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name + "!");
 			}
