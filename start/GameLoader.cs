@@ -20,6 +20,7 @@ public static class GameLoader
 		player.lives = (int)Math.Floor((double)playerData["lives"]);
 		player.life_slots = (int)playerData["lifeSlots"];
 		playerModel.player = player;
+		LevelModel.Instance.current_level = player.current_level;
 
 		playerModel.friends = new Dictionary<string, UserVO>();
 		playerModel.friendsToLevels = new Dictionary<int, UserVO>();
