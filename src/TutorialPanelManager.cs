@@ -1,20 +1,6 @@
-using UnityEngine;
-
 /// <summary>
-/// The in-level tutorial panel: its tutorial circles report clicks here.
+/// The in-level tutorial panel: its tutorial circles report clicks here, counted as the pre-level
+/// panel counts them.
 /// </summary>
-public class TutorialPanelManager : MonoBehaviour {
-
-	public TutorialBoxesManager boxesManager;
-
-	[HideInInspector]
-	public int                  stepsDone;
-
-	/// <summary>
-	/// Counts the clicked step done and turns the tutorial boxes off.
-	/// </summary>
-	public void BoxClicked(int field, string step, string type) {
-		stepsDone++;
-		boxesManager.DisableBoxRenderers();
-	}
+public class TutorialPanelManager : PreLevelTutorialPanelManager {
 }
