@@ -124,9 +124,8 @@ public class ClickSender : MonoBehaviour {
 				MouseClick(click_sender_event); 
 			}
 		}else{
-			// Sends the "up" hold only when no hold was sent while down; BoosterSelector instead
-			// relies on the hold timer's event.
-			if (MouseHold != null && !_hold_sent)
+			// A long press ends with an "up" hold, which BoosterSelector uses to remove its tip.
+			if (MouseHold != null)
 			{
 				click_sender_event.action = "up";
 				MouseHold(click_sender_event);

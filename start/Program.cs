@@ -50,6 +50,7 @@ public static class Program
 	private static void Run(string[] words)
 	{
 		string command = words[0];
+		string rest = string.Join(" ", words.Skip(1));
 		if (command == "wait" && words.Length > 1)
 		{
 			Engine.RunSeconds(Number(words[1]));
@@ -60,7 +61,7 @@ public static class Program
 		}
 		else if (command == "show")
 		{
-			GameObject target = words.Length > 1 ? Target(words[1]) : null;
+			GameObject target = words.Length > 1 ? Target(rest) : null;
 			if (words.Length == 1 || target != null)
 			{
 				System.Console.Write(Show(target));
@@ -72,7 +73,7 @@ public static class Program
 		}
 		else if ((command == "click" || command == "dblclick") && words.Length > 1)
 		{
-			GameObject target = Touched(words[1]);
+			GameObject target = Touched(rest);
 			if (target != null)
 			{
 				if (command == "dblclick")
@@ -200,6 +201,10 @@ public static class Program
 			{
 				text.Append(" color=").Append(w.color);
 			}
+		}
+		foreach (Console console in go.GetComponents<Console>())
+		{
+			text.Append(console.enabled ? " console=on" : " console=off");
 		}
 		text.Append('\n');
 		for (int i = 0; i < go.transform.childCount; i++)

@@ -26,6 +26,7 @@ public static class TestScenes
 			File.WriteAllText(path, data.ToJsonString());
 		}
 		Environment.SetEnvironmentVariable("GAME_SERVER_DATA", path);
+		PlayerPrefs.DeleteAll();
 		Program.OpenScene(scene, faces);
 	}
 

@@ -136,7 +136,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Destroys every object, clears PlayerPrefs and sets time back to 0.</summary>
+		/// <summary>Destroys every object and sets time back to 0; PlayerPrefs stay, as on the device.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in _objects.ToList())
@@ -150,7 +150,6 @@ namespace UnityEngine
 			_coroutines.Clear();
 			_invokes.Clear();
 			Errors.Clear();
-			PlayerPrefs.DeleteAll();
 			Time.time = 0;
 			Time.deltaTime = 0;
 			Time.frameCount = 0;

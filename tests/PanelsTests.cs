@@ -1,0 +1,485 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+// Pop-ups, shops, boosters, HUD and tutorial pieces, driven as the start's typed commands do.
+public class PanelsTests
+{
+	private const string CashLabel = "HUD/CashIcon/cash_label";
+	private const string Gifts = "HUD/GiftsButton/gifts_counter";
+
+	private static JsonNode Data(int days = 3, bool bonus = false)
+	{
+		JsonNode data = TestScenes.Data();
+		data["consecutiveDays"] = days;
+		data["isBonus"] = bonus;
+		return data;
+	}
+
+	private static void Map() => TestScenes.Open("map", Data());
+
+	private static GameObject F(string path) => GameObject.Find(path);
+
+	private static void Click(string path) => Program.Press(F(path), 0f);
+
+	private static string Text(string path) => F(path).GetComponent<UILabel>().text;
+
+	private static Color Tint(string path) => F(path).GetComponent<UIWidget>().color;
+
+	private static bool Checked(string path) => F(path).GetComponent<UICheckbox>().isChecked;
+
+	private static int Cash() => PlayerModel.Instance.player.cash;
+
+	private static int ServerCash() => (int)((Amf.Amf3Object)GameServer.Instance.Login()["player"])["cash"];
+
+	private static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = NGUITools.AddChild(parent);
+		go.name = name;
+		return go.AddComponent<T>();
+	}
+
+	private static void OpenShop(string id, JsonNode data = null)
+	{
+		TestScenes.Open("map", data ?? Data());
+		Engine.RunSeconds(1f);
+		F("PopUpsController").SendMessage("ShowPanel", id);
+		Engine.RunSeconds(1f);
+	}
+
+	[Fact]
+	public void DailyBonusSlidesInTellsTheServerAndCollectCreditsTheDay()
+	{
+		TestScenes.Open("map", Data(2, true));
+		Engine.RunFrames(3);
+		Assert.True(F("bonus_daily").transform.localPosition.x > 0f);
+		Engine.RunSeconds(1f);
+		Assert.Equal(0f, F("bonus_daily").transform.localPosition.x);
+		Assert.Equal("200", Text("bonus_daily/slot_2/label_3_txt"));
+		Assert.Equal("200", Text("collect_btn/label_2"));
+		Assert.Equal(240, ServerCash());
+		Assert.Equal(40, Cash());
+
+		Click("bonus_daily/collect_btn");
+		Engine.RunSeconds(1f);
+		Assert.Equal(240, Cash());
+		Assert.Equal("240", Text(CashLabel));
+		Assert.Null(F("bonus_daily"));
+	}
+
+	[Fact]
+	public void DailyBonusGreysDaysPastTheStreakWhichStopsAtFive()
+	{
+		TestScenes.Open("map", Data(2, true));
+		Engine.RunSeconds(1f);
+		Assert.Equal(Color.white, Tint("bonus_daily/slot_2"));
+		Assert.Equal(Color.gray, Tint("bonus_daily/slot_3"));
+		Assert.Equal(Color.gray, Tint("bonus_daily/slot_5/label_3_txt"));
+
+		TestScenes.Open("map", Data(9, true));
+		Engine.RunSeconds(1f);
+		Assert.Equal(Color.white, Tint("bonus_daily/slot_5"));
+		Assert.Equal("500", Text("collect_btn/label_2"));
+	}
+
+	[Fact]
+	public void CashShopShowsPacksSixToTenAndUnpaidBillingCreditsNothing()
+	{
+		int consumed = GoogleIAB.consumed.Count;
+		OpenShop("buy_cash");
+		Assert.Equal("10", Text("buy_cash/slot_1/info"));
+		Assert.Equal("400", Text("buy_cash/slot_5/info"));
+		Assert.Equal("$19.99", Text("buy_cash/slot_5/price"));
+		Assert.Equal("Buy now", Text("buy_cash/buy_btn/label"));
+		Assert.True(Checked("buy_cash/slot_1"));
+
+		Click("buy_cash/slot_3");
+		Assert.True(Checked("buy_cash/slot_3"));
+		Assert.False(Checked("buy_cash/slot_1"));
+
+		Click("buy_cash/buy_btn");
+		Engine.RunSeconds(1.5f);
+		Assert.NotNull(F("PopUpsController/connection_problem"));
+		Assert.Null(F("PopUpsController/waiting"));
+		Assert.NotNull(F("buy_cash"));
+		Assert.Equal(40, Cash());
+		Assert.Equal(40, ServerCash());
+		Assert.Equal(consumed, GoogleIAB.consumed.Count);
+	}
+
+	[Fact]
+	public void CashShopPaidOnlyByTheTestsCallIsVerifiedConsumedAndCredited()
+	{
+		try
+		{
+			GoogleIAB.AnswerPaidForTest(true);
+			OpenShop("buy_cash");
+			Click("buy_cash/slot_3");
+			Click("buy_cash/buy_btn");
+			Engine.RunSeconds(1.5f);
+		}
+		finally
+		{
+			GoogleIAB.AnswerPaidForTest(false);
+		}
+		Assert.Equal(110, Cash());
+		Assert.Equal("110", Text(CashLabel));
+		Assert.Equal(110, ServerCash());
+		Assert.Equal(AppConfig.Instance.PRODUCT_ID + "8", GoogleIAB.consumed[GoogleIAB.consumed.Count - 1]);
+		Assert.Null(F("buy_cash"));
+		Assert.Null(F("PopUpsController/connection_problem"));
+	}
+
+	[Fact]
+	public void CoinsShopWhitensTheSelectedIconAndUnpaidClosesWithNothing()
+	{
+		OpenShop("buy_coins");
+		Assert.Equal("20000", Text("buy_coins/slot_5/info"));
+		Assert.Equal(Color.white, Tint("buy_coins/slot_1/icon"));
+		Assert.NotEqual(Color.white, Tint("buy_coins/slot_2/icon"));
+
+		Click("buy_coins/slot_2");
+		Engine.RunFrames(2);
+		Assert.Equal(Color.white, Tint("buy_coins/slot_2/icon"));
+		Assert.NotEqual(Color.white, Tint("buy_coins/slot_1/icon"));
+
+		Click("buy_coins/buy_btn");
+		Engine.RunSeconds(1.5f);
+		Assert.Null(F("buy_coins"));
+		Assert.Equal(40, Cash());
+		Assert.Equal(40, ServerCash());
+		Assert.False(AppModel.Instance.buyAfterCoinsPurchase);
+	}
+
+	[Fact]
+	public void CoinsShopPaidBySignedInUserCreditsSendsStatsAndMarksTheBuy()
+	{
+		JsonNode data = Data();
+		data["userType"] = "fb";
+		TextWriter output = System.Console.Out;
+		StringWriter printed = new StringWriter();
+		try
+		{
+			GoogleIAB.AnswerPaidForTest(true);
+			System.Console.SetOut(printed);
+			OpenShop("buy_coins", data);
+			Click("buy_coins/slot_2");
+			Click("buy_coins/buy_btn");
+			Engine.RunSeconds(1.5f);
+		}
+		finally
+		{
+			GoogleIAB.AnswerPaidForTest(false);
+			System.Console.SetOut(output);
+		}
+		Assert.Equal(1240, Cash());
+		Assert.Equal(1240, ServerCash());
+		Assert.Contains("[SendStats_purchase_award] [coins] 1200", printed.ToString());
+		Assert.True(AppModel.Instance.buyAfterCoinsPurchase);
+		Assert.Null(F("buy_coins"));
+	}
+
+	[Fact]
+	public void BoosterSelectorShowsItsLookAndATipWhileHeld()
+	{
+		Map();
+		GameObject go = new GameObject("booster");
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<ClickSender>();
+		BoosterSelector b = go.AddComponent<BoosterSelector>();
+		b.booster_icon = Add<UISprite>(go, "icon");
+		b.coin_icon = Add<UISprite>(go, "coin");
+		b.label = Add<UILabel>(go, "label");
+		b.selected_bg = Add<UISprite>(go, "selected");
+		b.price_go = Add<UILabel>(go, "price").gameObject;
+		b.checkbox_go = Add<UISprite>(go, "checkbox").gameObject;
+		GameObject tip = new GameObject("tip");
+		tip.SetActive(false);
+		TipPrice t = tip.AddComponent<TipPrice>();
+		t.title_txt = Add<UILabel>(tip, "title");
+		t.price_txt = Add<UILabel>(tip, "tip_price");
+		t.info_txt = Add<UILabel>(tip, "info");
+		t.icon = Add<UISprite>(tip, "tip_icon");
+		Engine.MakePrefab(tip);
+		tip.SetActive(true);
+		b.tip_pf = tip;
+		b.item_name = "extra_joker";
+		b.tablet_mode = true;
+
+		b.Init();
+		Assert.Equal("booster_icon_joker", b.booster_icon.spriteName);
+		Assert.NotNull(F("booster/price"));
+		b.already_owned = true;
+		b.Init();
+		Assert.NotNull(F("booster/checkbox"));
+		Assert.False(b.label.enabled);
+
+		Engine.RunFrames(1);
+		go.SendMessage("OnPress", true);
+		Engine.RunSeconds(1f);
+		Assert.Equal("Extra joker", Text("booster/tip/title"));
+		Assert.Equal("15", Text("booster/tip/tip_price"));
+		Assert.Equal("Adds a joker to your deck.", Text("booster/tip/info"));
+		Assert.Equal("coin", F("booster/tip/tip_icon").GetComponent<UISprite>().spriteName);
+		go.SendMessage("OnPress", false);
+		go.SendMessage("OnClick");
+		Assert.Null(F("booster/tip"));
+
+		b.GrayMe(false);
+		Assert.NotNull(F("booster/price"));
+		Assert.True(b.label.enabled);
+		b.GrayBoosterSprites(true);
+		Assert.Equal(0.5f, b.booster_icon.alpha);
+	}
+
+	[Fact]
+	public void BoosterSlotSpriteNamesForEachBoosterOnTabletAndMobileHideAndLock()
+	{
+		Map();
+		BoosterSlot slot = new GameObject("slot").AddComponent<BoosterSlot>();
+		slot.boosterIcon = Add<UISprite>(slot.gameObject, "icon");
+		slot.backgroundSprite = Add<UISprite>(slot.gameObject, "bg");
+		slot.HideBooster();
+		string[] pairs = {
+			"extra_cards:add_5_cards", "extra_joker:joker", "save_card:save_card", "wild_card:wild",
+			"extra_time:time_15", "start_with_joker:joker", "unlock_all_slotes:unlock_slotes",
+			"add_jokers:joker", "add_cards_and_joker:add_5_cards", "unknown:"
+		};
+		foreach (string pair in pairs)
+		{
+			string[] p = pair.Split(':');
+			slot.tablet_mode = true;
+			slot.ShowBooster(p[0]);
+			Assert.Equal("pre_level_" + p[1], slot.boosterIcon.spriteName);
+			slot.tablet_mode = false;
+			slot.ShowBooster(p[0]);
+			Assert.Equal("pre_level_" + p[1] + "_mobile", slot.boosterIcon.spriteName);
+		}
+		Assert.True(slot.boosterIcon.enabled);
+		slot.HideBooster();
+		Assert.False(slot.boosterIcon.enabled);
+		slot.Lock();
+		Assert.Equal("selected_booster_bg_disabled", slot.backgroundSprite.spriteName);
+		Assert.Equal(0.5f, slot.backgroundSprite.alpha);
+		slot.Unlock();
+		Assert.Equal("selected_booster_bg", slot.backgroundSprite.spriteName);
+		Assert.Equal(1f, slot.backgroundSprite.alpha);
+	}
+
+	[Fact]
+	public void BuySlotsDressAndALifeSlotDisables()
+	{
+		OpenShop("buy_cash");
+		Assert.NotNull(F("buy_cash/slot_1/cash_icon"));
+		Assert.Null(F("buy_cash/slot_1/coin_icon"));
+		F("buy_cash/slot_1").GetComponent<BuySlot>().DressMe("7", "$7", "coins");
+		Assert.Equal("7", Text("buy_cash/slot_1/info"));
+		Assert.Null(F("buy_cash/slot_1/cash_icon"));
+		Assert.NotNull(F("buy_cash/slot_1/coin_icon"));
+
+		GameObject go = new GameObject("life");
+		BoxCollider collider = go.AddComponent<BoxCollider>();
+		BuyLifeSlot life = go.AddComponent<BuyLifeSlot>();
+		life.info = Add<UILabel>(go, "info").gameObject;
+		life.price = Add<UILabel>(go, "price").gameObject;
+		life.background = Add<UISprite>(go, "bg");
+		life.icon = Add<UISprite>(go, "icon");
+		life.DressMe("1 life", "9");
+		Assert.Equal("1 life", Text("life/info"));
+		life.Disable();
+		Assert.False(collider.enabled);
+		Assert.Equal(0.5f, life.icon.alpha);
+		life.DressMe("2 lives", "15");
+		Assert.Equal(1f, life.background.alpha);
+	}
+
+	[Fact]
+	public void HudCashLabelFollowsThePlayersCash()
+	{
+		JsonNode data = Data();
+		data["player"]["cash"] = 77;
+		TestScenes.Open("map", data);
+		Engine.RunFrames(2);
+		Assert.Equal("77", Text(CashLabel));
+		PlayerModel.Instance.player.cash = 90;
+		PlayerModel.Instance.Updated();
+		Assert.Equal("90", Text(CashLabel));
+	}
+
+	[Fact]
+	public void HudGiftsCountsUnacceptedGiftsEveryThreeSeconds()
+	{
+		JsonNode data = Data();
+		JsonArray gifts = data["gifts"].AsArray();
+		gifts.Add(JsonNode.Parse(gifts[0].ToJsonString()));
+		gifts.Add(JsonNode.Parse(gifts[0].ToJsonString()));
+		TestScenes.Open("map", data);
+		Engine.RunFrames(2);
+		Assert.Equal("3", Text(Gifts));
+		Assert.Same(F("HUD/GiftsButton").GetComponent<GiftsButtonManager>(), AppConfig.Instance.giftsButton);
+
+		PlayerModel.Instance.gifts_pending[0].accepted = true;
+		Engine.RunSeconds(2.5f);
+		Assert.Equal("3", Text(Gifts));
+		Engine.RunSeconds(1f);
+		Assert.Equal("2", Text(Gifts));
+		PlayerModel.Instance.gifts_pending.ForEach(g => g.accepted = true);
+		Engine.RunSeconds(3f);
+		Assert.Equal(string.Empty, Text(Gifts));
+	}
+
+	[Fact]
+	public void ConsoleSwitchTogglesAndTheMapAppliesTheStoredChoice()
+	{
+		Map();
+		Engine.RunFrames(2);
+		Console console = F("UI Root (2D)").GetComponent<Console>();
+		Assert.False(console.enabled);
+		F("HUD/ConsoleSwitcher").SendMessage("OnDoubleClick");
+		Assert.True(console.enabled);
+		Assert.Equal(1, PlayerPrefs.GetInt("console"));
+		Assert.True(AppConfig.Instance.timeConsoleEnabled);
+		F("HUD/ConsoleSwitcher").SendMessage("OnDoubleClick");
+		Assert.False(console.enabled);
+		Assert.Equal(0, PlayerPrefs.GetInt("console"));
+
+		F("HUD/ConsoleSwitcher").SendMessage("OnDoubleClick");
+		Program.OpenScene("map", null);
+		Engine.RunFrames(2);
+		Assert.True(F("UI Root (2D)").GetComponent<Console>().enabled);
+	}
+
+	private static ClickSender Sender(List<string> events)
+	{
+		Map();
+		GameObject go = new GameObject("sender");
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>();
+		ClickSender cs = go.AddComponent<ClickSender>();
+		cs.label_go = Add<UILabel>(go, "label").gameObject;
+		cs.MouseClick += e => events.Add("click");
+		cs.MouseHold += e => events.Add("hold");
+		cs.Press += e => events.Add("press " + e.bool_var);
+		cs.SetLabel("Go");
+		go.SetActive(true);
+		Engine.RunFrames(1);
+		return cs;
+	}
+
+	[Fact]
+	public void ClickSenderClicksUnlessLockedSendsPressesLabelAndHitArea()
+	{
+		List<string> events = new List<string>();
+		ClickSender cs = Sender(events);
+		Assert.Equal("Go", Text("sender/label"));
+
+		Program.Press(cs.gameObject, 0f);
+		Assert.Equal(new[] { "press True", "press False", "click" }, events);
+		cs.is_locked = true;
+		Program.Press(cs.gameObject, 0f);
+		Assert.Equal(new[] { "press True", "press False", "click", "press True", "press False" }, events);
+
+		cs.SetHitArea(new Vector3(5f, 6f, 1f), new Vector3(1f, 2f, 0f));
+		Assert.Equal(new Vector3(5f, 6f, 1f), cs.GetComponent<BoxCollider>().size);
+	}
+
+	[Fact]
+	public void ClickSenderPressUnderSixTenthsIsAClickLongerIsOneHold()
+	{
+		List<string> events = new List<string>();
+		ClickSender cs = Sender(events);
+		Program.Press(cs.gameObject, 0.5f);
+		Assert.Equal(new[] { "press True", "press False", "click" }, events);
+		events.Clear();
+		Program.Press(cs.gameObject, 0.7f);
+		Assert.Contains("hold", events);
+		Assert.DoesNotContain("click", events);
+
+		events.Clear();
+		cs.SendMessage("OnPress", true);
+		Engine.RunSeconds(3f);
+		Assert.Equal(new[] { "press True", "hold" }, events);
+		cs.SendMessage("OnPress", false);
+		cs.SendMessage("OnClick");
+		Assert.Equal(new[] { "press True", "hold", "press False", "hold" }, events);
+	}
+
+	[Fact]
+	public void GateShowsTheTouchArrowOverItselfAfterASecondOnce()
+	{
+		Map();
+		Intro intro = F("UI Root (2D)/Map").GetComponent<Intro>();
+		Gate gate = NGUITools.AddChild(intro.gatesContainer.gameObject, intro.gate_pf).GetComponent<Gate>();
+		gate.ShowTutorial();
+		Engine.RunSeconds(0.9f);
+		Assert.Null(gate.transform.Find("arrow"));
+		Engine.RunSeconds(0.3f);
+		Assert.Equal("Touch here", Text("gate/arrow/text_txt"));
+		Assert.Equal(new Vector3(10f, 120f, 0f), F("gate/arrow").transform.localPosition);
+
+		gate.ShowTutorial();
+		Engine.RunSeconds(2f);
+		Assert.Equal(2, gate.transform.childCount);
+	}
+
+	[Fact]
+	public void TutorialBoxesAndCirclesReportToTheirPanelsAndTextPanelIsSet()
+	{
+		Map();
+		GameObject go = new GameObject("tutorial");
+		go.SetActive(false);
+		PreLevelTutorialPanelManager pre = go.AddComponent<PreLevelTutorialPanelManager>();
+		TutorialPanelManager inLevel = go.AddComponent<TutorialPanelManager>();
+		TutorialBoxesManager boxes = Add<TutorialBoxesManager>(go, "boxes");
+		boxes.box1 = boxes.gameObject.AddComponent<Renderer>();
+		boxes.panelManager = pre;
+		pre.boxesManager = boxes;
+		inLevel.boxesManager = boxes;
+		TutorialCircleManager circle = Add<TutorialCircleManager>(go, "circle");
+		circle.panelManager = pre;
+		TutorialCircleManagerInLevel inCircle = Add<TutorialCircleManagerInLevel>(go, "in_circle");
+		inCircle.panelManager = inLevel;
+		TutorialTextPanelManager text = Add<TutorialTextPanelManager>(go, "text");
+		text.title = Add<UILabel>(text.gameObject, "title");
+		text.description = Add<UILabel>(text.gameObject, "description");
+		text.background = Add<UISprite>(text.gameObject, "background");
+		go.SetActive(true);
+		Engine.RunFrames(1);
+
+		Click("tutorial/boxes");
+		Assert.Equal(1, pre.stepsDone);
+		Assert.False(boxes.box1.enabled);
+		boxes.EnableBoxRenderers();
+		Click("tutorial/circle");
+		Assert.Equal(2, pre.stepsDone);
+		Assert.False(boxes.box1.enabled);
+		boxes.EnableBoxRenderers();
+		Click("tutorial/in_circle");
+		Assert.Equal(1, inLevel.stepsDone);
+		Assert.False(boxes.box1.enabled);
+
+		text.SetTitle("Title");
+		text.SetDescription("Match a card");
+		Assert.Equal("Title", Text("tutorial/text/title"));
+		Assert.Equal("Match a card", Text("tutorial/text/description"));
+		Assert.Equal(new Vector3(280f, 120f, 1f), text.background.transform.localScale);
+	}
+
+	[Fact]
+	public void LevelNumberIngameShowsTheLevelInPlay()
+	{
+		Map();
+		Engine.RunSeconds(1f);
+		Click("Level13");
+		GameObject go = new GameObject("level_number");
+		go.SetActive(false);
+		go.AddComponent<LevelNumberIngame>().number = Add<UILabel>(go, "number");
+		go.SetActive(true);
+		Engine.RunFrames(1);
+		Assert.Equal("13", Text("level_number/number"));
+	}
+}
