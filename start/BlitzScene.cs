@@ -1,3 +1,4 @@
+using static SceneParts;
 using UnityEngine;
 
 /// <summary>
@@ -35,7 +36,7 @@ public static class BlitzScene
 	/// </summary>
 	static GameObject CardPrefab()
 	{
-		GameObject go = new GameObject("Card");
+		GameObject go = Prefab("Card");
 		Card card = go.AddComponent<Card>();
 		card.bc = go.AddComponent<BoxCollider>();
 		card.bc.enabled = false;
@@ -116,7 +117,6 @@ public static class BlitzScene
 		card.card_disap_anim = Prefab("card_disap_anim").AddComponent<CardDisapAnim>();
 		card.card_match_anim = Prefab("card_match_anim").AddComponent<CardMatchAnim>();
 
-		Engine.MakePrefab(go);
 		return go;
 	}
 
@@ -151,31 +151,10 @@ public static class BlitzScene
 		return face;
 	}
 
-	static GameObject Prefab(string name)
-	{
-		GameObject go = new GameObject(name);
-		Engine.MakePrefab(go);
-		return go;
-	}
-
 	static GameObject SpritePrefab(string name)
 	{
 		GameObject go = Prefab(name);
 		go.AddComponent<UISprite>().spriteName = name;
 		return go;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
-	static UISprite Sprite(GameObject parent, string name, string sprite_name)
-	{
-		UISprite sprite = Child(parent, name).AddComponent<UISprite>();
-		sprite.spriteName = sprite_name;
-		return sprite;
 	}
 }

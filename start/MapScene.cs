@@ -1,3 +1,4 @@
+using static SceneParts;
 using UnityEngine;
 
 /// <summary>
@@ -115,7 +116,7 @@ public static class MapScene {
 
 		GameObject coin = Prefab("coin");
 		coin.AddComponent<UISprite>().spriteName = "coin";
-		panel.coinPrefab = Done(coin);
+		panel.coinPrefab = coin;
 
 		return go;
 	}
@@ -216,7 +217,7 @@ public static class MapScene {
 		go.AddComponent<UISprite>().spriteName = "btn";
 		go.AddComponent<BoxCollider>();
 		go.AddComponent<ClickSender>().label_go = Label(go, "label").gameObject;
-		return Done(go);
+		return go;
 	}
 
 	/// <summary>
@@ -227,13 +228,13 @@ public static class MapScene {
 		go.AddComponent<UISprite>().spriteName = name;
 		go.AddComponent<TweenPosition>().enabled = false;
 		go.AddComponent<ClickSender>();
-		return Done(go);
+		return go;
 	}
 
 	private static GameObject BuildLevelPlaceholderPrefab() {
 		GameObject go = Prefab("LevelPlaceholder");
 		LevelPlaceholderParts(go);
-		return Done(go);
+		return go;
 	}
 
 	/// <summary>
@@ -256,7 +257,7 @@ public static class MapScene {
 	private static GameObject BuildLevelAvatarPrefab() {
 		GameObject go = Prefab("levelAvatar");
 		go.AddComponent<UITexture>();
-		return Done(go);
+		return go;
 	}
 
 	/// <summary>
@@ -272,7 +273,7 @@ public static class MapScene {
 			marker.SetActive(false);
 		}
 
-		return Done(go);
+		return go;
 	}
 
 	private static GameObject BuildGatePrefab() {
@@ -285,9 +286,9 @@ public static class MapScene {
 		GameObject arrow = Prefab("arrow");
 		arrow.AddComponent<UISprite>().spriteName = "tutorial_arrow";
 		arrow.AddComponent<TutorialView>().text_txt = Label(arrow, "text_txt");
-		gate.arrow_go = Done(arrow);
+		gate.arrow_go = arrow;
 
-		return Done(go);
+		return go;
 	}
 
 	private static GameObject BuildChestPrefab() {
@@ -296,14 +297,14 @@ public static class MapScene {
 		chest.sprite = Sprite(go, "sprite");
 		chest.sprite.spriteName = "chest_closed";
 		chest.label_txt = Label(go, "label_txt");
-		return Done(go);
+		return go;
 	}
 
 	private static GameObject BuildJeepPrefab() {
 		GameObject go = Prefab("jeep");
 		go.AddComponent<UISprite>().spriteName = "jeep";
 		go.AddComponent<JeepAnimation>();
-		return Done(go);
+		return go;
 	}
 
 	/// <summary>
@@ -319,38 +320,6 @@ public static class MapScene {
 			cs.label_go = Label(go, "label").gameObject;
 		}
 
-		return go;
-	}
-
-	private static GameObject Child(GameObject parent, string name) {
-		GameObject go = NGUITools.AddChild(parent);
-		go.name = name;
-		return go;
-	}
-
-	private static UILabel Label(GameObject parent, string name) {
-		return Child(parent, name).AddComponent<UILabel>();
-	}
-
-	private static UISprite Sprite(GameObject parent, string name) {
-		return Child(parent, name).AddComponent<UISprite>();
-	}
-
-	/// <summary>
-	/// A prefab is wired inactive, so no Awake runs on it.
-	/// </summary>
-	private static GameObject Prefab(string name) {
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		return go;
-	}
-
-	/// <summary>
-	/// Marks the prefab as an asset, then sets it active so its copies come out active.
-	/// </summary>
-	private static GameObject Done(GameObject go) {
-		UnityEngine.Engine.MakePrefab(go);
-		go.SetActive(true);
 		return go;
 	}
 }
