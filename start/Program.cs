@@ -13,7 +13,7 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
-		OpenScene("map", null);
+		Begin("map", null);
 		string line;
 		while ((line = System.Console.ReadLine()) != null)
 		{
@@ -31,11 +31,18 @@ public static class Program
 		}
 	}
 
-	/// <summary>Starts a scene afresh: the engine is emptied, the login answer read again.</summary>
-	public static void OpenScene(string scene, string faces)
+	/// <summary>A fresh program: the engine emptied, the login answer read, then the scene opened.</summary>
+	public static void Begin(string scene, string faces)
 	{
 		Engine.Reset();
 		GameLoader.Login();
+		OpenScene(scene, faces);
+	}
+
+	/// <summary>Loads a scene as the engine does: what stands under DontDestroyOnLoad stays.</summary>
+	public static void OpenScene(string scene, string faces)
+	{
+		Engine.LoadScene();
 		if (scene == "blitz")
 		{
 			TableWithCardsBlitz table = BlitzScene.Build(faces.Split(','));
@@ -97,14 +104,18 @@ public static class Program
 		else if (command == "send" && words.Length > 2)
 		{
 			GameObject target = Target(words[1]);
-			if (target != null)
+			if (target != null && words.Length > 4)
+			{
+				Engine.Send(target, words[2], words.Skip(3).ToArray());
+			}
+			else if (target != null)
 			{
 				target.SendMessage(words[2], words.Length > 3 ? words[3] : null);
 			}
 		}
 		else
 		{
-			System.Console.WriteLine("commands: wait S | click NAME | hold NAME S | dblclick NAME | send NAME METHOD [ARG] | show [NAME] | state | scene map | scene blitz FACES | quit");
+			System.Console.WriteLine("commands: wait S | click NAME | hold NAME S | dblclick NAME | send NAME METHOD [ARG...] | show [NAME] | state | scene map | scene blitz FACES | quit");
 		}
 	}
 

@@ -26,8 +26,7 @@ public static class TestScenes
 			File.WriteAllText(path, data.ToJsonString());
 		}
 		Environment.SetEnvironmentVariable("GAME_SERVER_DATA", path);
-		PlayerPrefs.DeleteAll();
-		Program.OpenScene(scene, faces);
+		Program.Begin(scene, faces);
 	}
 
 	public static string Show(string name = null)

@@ -136,16 +136,30 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Destroys every object and sets time back to 0; PlayerPrefs stay, as on the device.</summary>
-		public static void Reset()
+		/// <summary>
+		/// Loads a scene as the engine does: every root but those under DontDestroyOnLoad goes, with
+		/// its coroutines and invokes; time goes on.
+		/// </summary>
+		public static void LoadScene()
 		{
 			foreach (GameObject go in _objects.ToList())
 			{
-				if (go.transform.parent == null)
+				if (go.transform.parent == null && !go._kept)
 				{
 					Object.Destroy(go);
 				}
 			}
+			_invokes.RemoveAll(i => i.Value.Key._destroyed);
+		}
+
+		/// <summary>A fresh program: every object goes, time is back at 0, PlayerPrefs are empty.</summary>
+		public static void Reset()
+		{
+			foreach (GameObject go in _objects.ToList())
+			{
+				go._kept = false;
+			}
+			LoadScene();
 			_objects.Clear();
 			_coroutines.Clear();
 			_invokes.Clear();
@@ -154,6 +168,7 @@ namespace UnityEngine
 			Time.deltaTime = 0;
 			Time.frameCount = 0;
 			Random.Reseed();
+			PlayerPrefs._values.Clear();
 		}
 
 		private static bool Runs(MonoBehaviour mb)
@@ -350,18 +365,7 @@ namespace UnityEngine
 		/// </summary>
 		internal static bool CallMethod(object target, string name, object value, bool withValue)
 		{
-			string key = target.GetType().FullName + ":" + name;
-			List<MethodInfo> methods;
-			if (!_methods.TryGetValue(key, out methods))
-			{
-				methods = new List<MethodInfo>();
-				for (Type t = target.GetType(); t != null; t = t.BaseType)
-				{
-					methods.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(m => m.Name == name && m.GetParameters().Length <= 1));
-				}
-				_methods[key] = methods;
-			}
+			List<MethodInfo> methods = Methods(target, name).Where(m => m.GetParameters().Length <= 1).ToList();
 			MethodInfo method = methods.FirstOrDefault(m => m.GetParameters().Length == 0 || !withValue || value == null ||
 				Accepts(m.GetParameters()[0].ParameterType, value)) ?? methods.FirstOrDefault();
 			if (method == null)
@@ -375,7 +379,10 @@ namespace UnityEngine
 				Type type = parameters[0].ParameterType;
 				if (withValue && value != null)
 				{
-					args[0] = type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+					if (!ConvertTo(type, value, out args[0]))
+					{
+						return true;
+					}
 				}
 				else if (parameters[0].HasDefaultValue)
 				{
@@ -386,6 +393,77 @@ namespace UnityEngine
 					args[0] = type.IsValueType ? Activator.CreateInstance(type) : null;
 				}
 			}
+			Call(target, method, args);
+			return true;
+		}
+
+		/// <summary>
+		/// A typed send with several arguments: on each behaviour of the object, the method of that
+		/// name taking that many parameters, each argument converted as a single one is.
+		/// </summary>
+		public static void Send(GameObject go, string name, string[] values)
+		{
+			bool received = false;
+			foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().Where(c => !c._destroyed).ToList())
+			{
+				MethodInfo method = Methods(mb, name).FirstOrDefault(m => m.GetParameters().Length == values.Length);
+				if (method == null)
+				{
+					continue;
+				}
+				received = true;
+				ParameterInfo[] parameters = method.GetParameters();
+				object[] args = new object[values.Length];
+				bool converted = true;
+				for (int i = 0; i < values.Length && converted; i++)
+				{
+					converted = ConvertTo(parameters[i].ParameterType, values[i], out args[i]);
+				}
+				if (converted)
+				{
+					Call(mb, method, args);
+				}
+			}
+			if (!received)
+			{
+				Debug.LogError("SendMessage " + name + " with " + values.Length + " arguments has no receiver on " + go.name + "!");
+			}
+		}
+
+		private static List<MethodInfo> Methods(object target, string name)
+		{
+			string key = target.GetType().FullName + ":" + name;
+			List<MethodInfo> methods;
+			if (!_methods.TryGetValue(key, out methods))
+			{
+				methods = new List<MethodInfo>();
+				for (Type t = target.GetType(); t != null; t = t.BaseType)
+				{
+					methods.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.Where(m => m.Name == name));
+				}
+				_methods[key] = methods;
+			}
+			return methods;
+		}
+
+		private static bool ConvertTo(Type type, object value, out object result)
+		{
+			try
+			{
+				result = type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+				return true;
+			}
+			catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
+			{
+				result = null;
+				Debug.LogError("SendMessage cannot pass " + value + " as " + type.Name + "!");
+				return false;
+			}
+		}
+
+		private static void Call(object target, MethodInfo method, object[] args)
+		{
 			try
 			{
 				object result = method.Invoke(target, args);
@@ -398,7 +476,6 @@ namespace UnityEngine
 			{
 				Report(e.InnerException);
 			}
-			return true;
 		}
 
 		/// <summary>A typed command's text argument is taken by a number or bool parameter too.</summary>

@@ -74,8 +74,10 @@ namespace UnityEngine
 			_destroyed = true;
 		}
 
+		/// <summary>Keeps the object's hierarchy through a scene load.</summary>
 		public static void DontDestroyOnLoad(Object obj)
 		{
+			(obj as GameObject ?? ((Component)obj).gameObject)._kept = true;
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
@@ -126,6 +128,7 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool _active = true;
 		internal bool _asset;
+		internal bool _kept;
 		private readonly Transform _transform;
 
 		public GameObject() : this("New Game Object")

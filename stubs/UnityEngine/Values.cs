@@ -186,7 +186,7 @@ namespace UnityEngine
 
 	public static class PlayerPrefs
 	{
-		private static readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+		internal static readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
 		public static bool HasKey(string key) { return _values.ContainsKey(key); }
 		public static void SetInt(string key, int value) { _values[key] = value; }
@@ -195,7 +195,6 @@ namespace UnityEngine
 		public static int GetInt(string key) { object v; return _values.TryGetValue(key, out v) && v is int ? (int)v : 0; }
 		public static float GetFloat(string key) { object v; return _values.TryGetValue(key, out v) && v is float ? (float)v : 0f; }
 		public static string GetString(string key) { object v; return _values.TryGetValue(key, out v) && v is string ? (string)v : string.Empty; }
-		public static void DeleteAll() { _values.Clear(); }
 	}
 
 	public static class Debug
