@@ -301,14 +301,17 @@ public class Intro : MonoBehaviour {
 						// alive at once. The rest are destroyed.
 						if (Mathf.Abs(slice - i) > 3) {
 							if (_map_backgrounds.ContainsKey(i)) {
-								// Slices 1 and 2 come from Resources.Load and not from files, so
-								// their textures are not destroyed here. They are left to
-								// UnloadUnusedAssets.
-								if (i > 2) {
-									UITexture myTex = _map_backgrounds[i];
-									Destroy(myTex.material.mainTexture);
+								// An absent slice keeps its reserved null entry: nothing to destroy.
+								if (_map_backgrounds[i] != null) {
+									// Slices 1 and 2 come from Resources.Load and not from files, so
+									// their textures are not destroyed here. They are left to
+									// UnloadUnusedAssets.
+									if (i > 2) {
+										UITexture myTex = _map_backgrounds[i];
+										Destroy(myTex.material.mainTexture);
+									}
+									Destroy(_map_backgrounds[i].gameObject);
 								}
-								Destroy(_map_backgrounds[i].gameObject);
 								_map_backgrounds.Remove(i);
 									
 								slicesHasChanged = true;

@@ -87,6 +87,10 @@ public static class GameLoader
 
 		appModel.consecutive_days = (int)data["consecutiveDays"];
 		appModel.is_bonus = (bool)data["isBonus"];
+		appModel.try_again = (bool)data["tryAgain"];
+		appModel.show_promo = (bool)data["showPromo"];
+		appModel.show_fb_login = (bool)data["showFbLogin"];
+		LevelModel.Instance.is_treasure_won = (bool)data["treasureWon"];
 		appModel.user_type = (string)data["userType"];
 	}
 }

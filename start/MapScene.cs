@@ -32,6 +32,7 @@ public static class MapScene {
 
 		intro.texture_container = Child(map, "texture_container");
 		intro.texture_container.AddComponent<BoxCollider>();
+		intro.texture_container.AddComponent<UIDragObject>().target = map.transform;
 		intro.levelsContainer = Child(map, "levelsContainer").transform;
 		intro.chestsContainer = Child(map, "chestsContainer").transform;
 		intro.gatesContainer = Child(map, "gatesContainer").transform;

@@ -101,6 +101,16 @@ public static class Program
 				Press(target, Number(words[2]));
 			}
 		}
+		else if (command == "drag" && words.Length > 3)
+		{
+			GameObject target = Touched(words[1]);
+			if (target != null)
+			{
+				target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				target.SendMessage("OnDrag", new Vector2(Number(words[2]), Number(words[3])), SendMessageOptions.DontRequireReceiver);
+				target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			}
+		}
 		else if (command == "send" && words.Length > 2)
 		{
 			GameObject target = Target(words[1]);
@@ -115,7 +125,7 @@ public static class Program
 		}
 		else
 		{
-			System.Console.WriteLine("commands: wait S | click NAME | hold NAME S | dblclick NAME | send NAME METHOD [ARG...] | show [NAME] | state | scene map | scene blitz FACES | quit");
+			System.Console.WriteLine("commands: wait S | click NAME | hold NAME S | dblclick NAME | drag NAME DX DY | send NAME METHOD [ARG...] | show [NAME] | state | scene map | scene blitz FACES | quit");
 		}
 	}
 

@@ -88,6 +88,10 @@ public class GameServer : MonoBehaviour
 
 		answer["consecutiveDays"] = ToAmf(_state["consecutiveDays"]);
 		answer["isBonus"] = ToAmf(_state["isBonus"]);
+		answer["tryAgain"] = ToAmf(_state["tryAgain"]);
+		answer["showPromo"] = ToAmf(_state["showPromo"]);
+		answer["showFbLogin"] = ToAmf(_state["showFbLogin"]);
+		answer["treasureWon"] = ToAmf(_state["treasureWon"]);
 		answer["userType"] = ToAmf(_state["userType"]);
 		return answer;
 	}

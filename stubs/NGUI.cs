@@ -83,6 +83,19 @@ public class UICheckbox : MonoBehaviour
 	}
 }
 
+/// <summary>
+/// Drags its target: each drag moves the target by the drag's delta.
+/// </summary>
+public class UIDragObject : MonoBehaviour
+{
+	public Transform target;
+
+	void OnDrag(Vector2 delta)
+	{
+		target.localPosition += new Vector3(delta.x, delta.y, 0f);
+	}
+}
+
 public class UISpriteAnimation : MonoBehaviour
 {
 	public int frame;

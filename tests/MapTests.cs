@@ -102,15 +102,17 @@ public class MapTests
 	}
 
 	[Fact]
-	public void EntryPopUpsComeOneAtATimeInTheirOrder()
+	public void EntryFlagsFromTheLoginOpenTheirPopUpsOneAtATimeInOrder()
 	{
-		TestScenes.Open("map");
-		AppModel.Instance.try_again = true;
-		AppModel.Instance.show_promo = true;
-		AppModel.Instance.show_fb_login = true;
+		JsonNode data = TestScenes.Data();
+		data["tryAgain"] = true;
+		data["showPromo"] = true;
+		data["showFbLogin"] = true;
+		data["player"]["currentLevel"] = 13;
+		TestScenes.Open("map", data);
 		Engine.RunSeconds(3);
 		Assert.True(Active("PopUpsController/pre_level_puzzle"));
-		Assert.Equal(14, LevelModel.Instance.current_level);
+		Assert.Equal(13, LevelModel.Instance.current_level);
 		Assert.Equal("puzzle", LevelModel.Instance.level.mode);
 		Assert.False(Active("PopUpsController/bonus_daily"));
 
@@ -123,8 +125,10 @@ public class MapTests
 		map.SendMessage("Panels");
 		Assert.False(Active("PopUpsController/facebook_login"));
 
-		AppModel.Instance.show_fb_login = true;
-		map.SendMessage("Panels");
+		JsonNode login = Player(14, 13);
+		login["showFbLogin"] = true;
+		TestScenes.Open("map", login);
+		Engine.RunSeconds(3);
 		Assert.True(Active("PopUpsController/facebook_login"));
 
 		JsonNode rate = Player(11, 10);
@@ -267,12 +271,12 @@ public class MapTests
 	}
 
 	[Fact]
-	public void TreasureShowerCreditsFiveCashACoin()
+	public void TreasureWonAtLoginShowersTheChestNearTheStarsFiveCashACoin()
 	{
 		JsonNode data = Player(14, 7);
 		data["player"]["highScores"] = "1-3,1-3,1-3,1-3,1-3,1-2,1-0";
+		data["treasureWon"] = true;
 		TestScenes.Open("map", data);
-		LevelModel.Instance.is_treasure_won = true;
 		Engine.RunSeconds(3);
 		Assert.Equal(10, GameObject.Find("levelsContainer").GetComponentsInChildren<TweenPosition>().Length);
 		Assert.NotEqual(0f, GameObject.Find("Map").transform.localPosition.y);
@@ -283,7 +287,7 @@ public class MapTests
 	}
 
 	[Fact]
-	public void ScrollingKeepsSlicesWithinThreeAndAddsThePacksBelow()
+	public void DraggingTheMapKeepsSlicesWithinThreeAndAddsThePacksBelow()
 	{
 		string path = Application.persistentDataPath;
 		string dir = Path.Combine(Path.GetTempPath(), "maptests-" + Guid.NewGuid());
@@ -293,21 +297,16 @@ public class MapTests
 			string slices = Path.Combine(dir, "MapBackgrounds_07_2015", "android720");
 			Directory.CreateDirectory(slices);
 			byte[] png = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "MapBackgrounds", "android720", "map_1.png"));
-			for (int i = 3; i <= 8; i++)
+			for (int i = 3; i <= 5; i++)
 			{
 				File.WriteAllBytes(Path.Combine(slices, "map_" + i + ".jpg"), png);
 			}
-			TestScenes.Open("map", Player(40, 39));
-			Engine.RunSeconds(3);
-			Assert.Equal("Background4", Backgrounds());
-			GameObject map = GameObject.Find("Map");
-			map.SendMessage("UpdateSlices");
-			Assert.Equal("Background1,Background2,Background3,Background4,Background5,Background6,Background7", Backgrounds());
+			// Slices 6 and 7 have no file: their entries are kept empty, then dropped after the drag.
+			TestScenes.Run("wait 3\nsend Map UpdateSlices\nwait 1\nquit\n", Player(40, 39));
+			Assert.Equal("Background1,Background2,Background3,Background4,Background5", Backgrounds());
+			Assert.False(Active("Level10"));
 
-			Engine.RunSeconds(1);
-			map.transform.localPosition = new Vector3(512, 0, 0);
-			map.SendMessage("UpdateSlices");
-			Engine.RunSeconds(1);
+			TestScenes.Run("wait 3\nsend Map UpdateSlices\nwait 1\ndrag texture_container 3000 0\nsend Map UpdateSlices\nwait 1\nquit\n", Player(40, 39));
 			Assert.Equal("Background1,Background2,Background3,Background4", Backgrounds());
 			Assert.True(Active("Level1") && Active("Level10"));
 			Assert.Empty(Engine.Errors);

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -8,7 +6,7 @@ public class StartTests
 	[Fact]
 	public void StartShowsTheMapFromTypedCommands()
 	{
-		string text = Run("wait 3\nshow\nclick Level13\nstate\nquit\n");
+		string text = TestScenes.Run("wait 3\nshow\nclick Level13\nstate\nquit\n");
 		Assert.Contains("Level13", text);
 		Assert.Contains("stars sprite=stars_3", text);
 		Assert.Contains("cash_label label=\"40\"", text);
@@ -20,31 +18,11 @@ public class StartTests
 	[Fact]
 	public void LevelChosenOnTheMapIsTheOneTheTablePlays()
 	{
-		string text = Run("wait 3\nsend Map ZoomToPoint 512\nclick Level5\nscene blitz A,2,3,4,5,6,7,8,9,10,J,Q\nwait 3\nsend Card0 CureAllWood\nstate\nquit\n");
+		string text = TestScenes.Run("wait 3\nsend Map ZoomToPoint 512\nclick Level5\nscene blitz A,2,3,4,5,6,7,8,9,10,J,Q\nwait 3\nsend Card0 CureAllWood\nstate\nquit\n");
 		Assert.Contains("SendMessage cannot pass 512 as Vector3", text);
 		Assert.Contains("level in play 5 mode blitz", text);
 		TableCardsContainerBlitz cards = GameObject.Find("table_cards_container").GetComponent<TableCardsContainerBlitz>();
 		Assert.Equal(new[] { 11, 7 }, cards.key_cards.ConvertAll(card => card.id));
 		Assert.Empty(Engine.Errors);
-	}
-
-	private static string Run(string commands)
-	{
-		Environment.SetEnvironmentVariable("GAME_SERVER_DATA", null);
-		TextReader input = System.Console.In;
-		TextWriter output = System.Console.Out;
-		StringWriter printed = new StringWriter();
-		try
-		{
-			System.Console.SetIn(new StringReader(commands));
-			System.Console.SetOut(printed);
-			Program.Main(new string[0]);
-		}
-		finally
-		{
-			System.Console.SetIn(input);
-			System.Console.SetOut(output);
-		}
-		return printed.ToString();
 	}
 }

@@ -19,6 +19,33 @@ public static class TestScenes
 
 	public static void Open(string scene, JsonNode data = null, string faces = null)
 	{
+		UseData(data);
+		Program.Begin(scene, faces);
+	}
+
+	/// <summary>Runs the start on typed commands and returns what it printed.</summary>
+	public static string Run(string commands, JsonNode data = null)
+	{
+		UseData(data);
+		TextReader input = System.Console.In;
+		TextWriter output = System.Console.Out;
+		StringWriter printed = new StringWriter();
+		try
+		{
+			System.Console.SetIn(new StringReader(commands));
+			System.Console.SetOut(printed);
+			Program.Main(new string[0]);
+		}
+		finally
+		{
+			System.Console.SetIn(input);
+			System.Console.SetOut(output);
+		}
+		return printed.ToString();
+	}
+
+	private static void UseData(JsonNode data)
+	{
 		string path = null;
 		if (data != null)
 		{
@@ -26,7 +53,6 @@ public static class TestScenes
 			File.WriteAllText(path, data.ToJsonString());
 		}
 		Environment.SetEnvironmentVariable("GAME_SERVER_DATA", path);
-		Program.Begin(scene, faces);
 	}
 
 	public static string Show(string name = null)

@@ -7,6 +7,18 @@ using System.Globalization;
 
 namespace UnityEngine
 {
+	public struct Vector2
+	{
+		public float x;
+		public float y;
+
+		public Vector2(float x, float y)
+		{
+			this.x = x;
+			this.y = y;
+		}
+	}
+
 	public struct Vector3
 	{
 		public float x;
