@@ -108,7 +108,7 @@ public class UISpriteAnimation : MonoBehaviour
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
+	public enum Method { Linear, EaseIn }
 
 	public delegate void OnFinished(UITweener tween);
 
@@ -146,14 +146,6 @@ public abstract class UITweener : MonoBehaviour
 		if (method == Method.EaseIn)
 		{
 			return f * f;
-		}
-		if (method == Method.EaseOut)
-		{
-			return 1f - (1f - f) * (1f - f);
-		}
-		if (method == Method.EaseInOut)
-		{
-			return f < 0.5f ? 2f * f * f : 1f - 2f * (1f - f) * (1f - f);
 		}
 		return f;
 	}

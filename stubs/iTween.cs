@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-	public enum EaseType { linear, easeInCubic, easeOutCubic, easeInCirc, easeOutCirc, easeInOutSine }
+	public enum EaseType { linear, easeInCubic, easeOutCirc }
 
 	private bool _scale;
 	private Vector3 _from;

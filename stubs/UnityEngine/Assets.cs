@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (not rebuilt): assets and the small components the scripts touch -
 // Resources (reads the Resources/ folder beside the program), TextAsset, Texture2D (LoadImage
-// decodes with StbImageSharp), Material, Shader, BoxCollider, Renderer, AudioSource (records what was
-// played), AudioClip, WWWForm, Application and SystemInfo. Nothing is drawn or heard.
+// decodes with StbImageSharp), Material, Shader, BoxCollider, Renderer, AudioSource (plays nothing),
+// AudioClip, WWWForm, Application and SystemInfo. Nothing is drawn or heard.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,9 +10,9 @@ using StbImageSharp;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { ARGB32, RGB24, DXT1, DXT5 }
+	public enum TextureFormat { DXT1 }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Bilinear }
 
 	public class TextAsset : Object
 	{
@@ -151,12 +151,8 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		/// <summary>Names of the clips played, in order.</summary>
-		public readonly List<string> played = new List<string>();
-
 		public void PlayOneShot(AudioClip clip)
 		{
-			played.Add(clip == null ? null : clip.name);
 		}
 	}
 

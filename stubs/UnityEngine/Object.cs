@@ -64,11 +64,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void Destroy(Object obj, float t)
-		{
-			Destroy(obj);
-		}
-
 		internal virtual void DestroyNow()
 		{
 			_destroyed = true;
@@ -342,11 +337,6 @@ namespace UnityEngine
 			return gameObject.GetComponent<T>();
 		}
 
-		public T GetComponentInChildren<T>() where T : Component
-		{
-			return gameObject.GetComponentInChildren<T>();
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
 		{
 			return gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -404,11 +394,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return Engine.StartCoroutine(this, routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this);
 		}
 
 		public void Invoke(string methodName, float time)
