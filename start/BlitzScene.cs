@@ -18,6 +18,7 @@ public static class BlitzScene
 		container.AddComponent<TableCardsContainerBlitz>();
 		GameObject hud = Child(table_go, "hud_game");
 		hud.AddComponent<HUDGameBlitz>();
+		HudParts(hud);
 
 		table.table_cards_container = container;
 		table.hud_game = hud;
@@ -28,6 +29,47 @@ public static class BlitzScene
 		table.BuildMe(faces);
 		table.ShowCardsAnimation();
 		return table;
+	}
+
+	/// <summary>
+	/// The level's HUD: the number of the level in play (none without one), three booster slots
+	/// "booster_slot_1".."booster_slot_3", the tutorial text panel "tutorial_text", and the tutorial
+	/// panel "tutorial" with its boxes and the in-level circle "tutorial_circle".
+	/// </summary>
+	static void HudParts(GameObject hud)
+	{
+		if (LevelModel.Instance.level != null)
+		{
+			GameObject level = Child(hud, "level_number");
+			LevelNumberIngame number = level.AddComponent<LevelNumberIngame>();
+			number.background = Sprite(level, "background", "level_number_bg");
+			number.number = Label(level, "number");
+		}
+
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject slot_go = Child(hud, "booster_slot_" + (i + 1));
+			BoosterSlot slot = slot_go.AddComponent<BoosterSlot>();
+			slot.backgroundSprite = Sprite(slot_go, "background", "selected_booster_bg");
+			slot.boosterIcon = Sprite(slot_go, "booster_icon");
+			slot.boosterIcon.enabled = false;
+			slot.lockedSprite = Sprite(slot_go, "locked", "selected_booster_locked");
+			slot.lockedSprite.gameObject.SetActive(false);
+			slot.tablet_mode = AppConfig.Instance.isTablet();
+		}
+
+		GameObject text_go = Child(hud, "tutorial_text");
+		TutorialTextPanelManager text = text_go.AddComponent<TutorialTextPanelManager>();
+		text.background = Sprite(text_go, "background", "tutorial_text_bg");
+		text.title = Label(text_go, "title");
+		text.description = Label(text_go, "description");
+
+		GameObject tutorial_go = Child(hud, "tutorial");
+		TutorialPanelManager tutorial = tutorial_go.AddComponent<TutorialPanelManager>();
+		TutorialBoxes(tutorial_go, tutorial);
+		GameObject circle = Sprite(tutorial_go, "tutorial_circle", "tutorial_circle").gameObject;
+		circle.AddComponent<BoxCollider>();
+		circle.AddComponent<TutorialCircleManagerInLevel>().panelManager = tutorial;
 	}
 
 	/// <summary>

@@ -12,8 +12,7 @@ public static class MapScene {
 	/// The panel ids the code shows that have no component of their own.
 	/// </summary>
 	private static readonly string[] PlainPanels = {
-		"connection_problem", "simple_message", "rate_us", "cross_promo", "facebook_login",
-		"pre_level_puzzle", "pre_level_puzzle_tablet", "life"
+		"connection_problem", "simple_message", "rate_us", "cross_promo", "facebook_login"
 	};
 
 	public static Intro Build() {
@@ -77,6 +76,9 @@ public static class MapScene {
 		BuildBonusDaily(go).SetActive(false);
 		BuildBuyCash(go).SetActive(false);
 		BuildBuyCoins(go).SetActive(false);
+		BuildPreLevel(go, "pre_level_puzzle", false).SetActive(false);
+		BuildPreLevel(go, "pre_level_puzzle_tablet", true).SetActive(false);
+		BuildLife(go).SetActive(false);
 
 		foreach (string id in PlainPanels) {
 			Child(go, id).SetActive(false);
@@ -194,6 +196,81 @@ public static class MapScene {
 		}
 
 		return slots;
+	}
+
+	/// <summary>
+	/// A pre-level panel: the booster picker, one BoosterSelector "booster_<item name>" for each item
+	/// of the game data, owned when the player has some, each Inited; and the tutorial, boxes and a
+	/// circle reporting to the panel's PreLevelTutorialPanelManager.
+	/// </summary>
+	private static GameObject BuildPreLevel(GameObject popups, string id, bool tablet_mode) {
+		GameObject go = Child(popups, id);
+		PreLevelTutorialPanelManager tutorial = go.AddComponent<PreLevelTutorialPanelManager>();
+		GameObject tip = BuildTipPrefab();
+
+		foreach (ItemVO item in AppModel.Instance.items_library.Values) {
+			GameObject booster = Child(go, "booster_" + item.name);
+			booster.AddComponent<BoxCollider>();
+			booster.AddComponent<ClickSender>();
+			BoosterSelector selector = booster.AddComponent<BoosterSelector>();
+			selector.bg = Sprite(booster, "bg", "pre_level_booster_bg").gameObject;
+			selector.box_bg = Sprite(booster, "box_bg", "pre_level_box_bg");
+			selector.selected_bg = Sprite(booster, "selected_bg", "pre_level_selected_bg");
+			selector.booster_icon = Sprite(booster, "booster_icon");
+			selector.price_go = Sprite(booster, "price", "pre_level_price_bg").gameObject;
+			selector.coin_icon = Sprite(selector.price_go, "coin_icon", "coin");
+			selector.label = Label(selector.price_go, "label");
+			selector.checkbox_go = Sprite(booster, "checkbox", "pre_level_checkbox").gameObject;
+			selector.qty_txt_go = Label(booster, "qty_txt").gameObject;
+			selector.booster_plus_2 = Sprite(booster, "booster_plus_2", "pre_level_plus_2");
+			selector.booster_plus_2.gameObject.SetActive(false);
+			selector.tip_pf = tip;
+			selector.item_name = item.name;
+			selector.already_owned = item.quantity > 0;
+			selector.tablet_mode = tablet_mode;
+			selector.Init();
+		}
+
+		TutorialBoxes(go, tutorial);
+		GameObject circle = Sprite(go, "tutorial_circle", "tutorial_circle").gameObject;
+		circle.AddComponent<BoxCollider>();
+		circle.AddComponent<TutorialCircleManager>().panelManager = tutorial;
+
+		return go;
+	}
+
+	/// <summary>
+	/// The tip a held booster shows: its title, price, info and currency icon.
+	/// </summary>
+	private static GameObject BuildTipPrefab() {
+		GameObject go = Prefab("tip");
+		go.AddComponent<UISprite>().spriteName = "tip_bg";
+		TipPrice tip = go.AddComponent<TipPrice>();
+		tip.title_txt = Label(go, "title_txt");
+		tip.price_txt = Label(go, "price_txt");
+		tip.info_txt = Label(go, "info_txt");
+		tip.icon = Sprite(go, "icon");
+		return go;
+	}
+
+	/// <summary>
+	/// The lives shop: two slots "slot_1" and "slot_2" with their labels and sprites.
+	/// </summary>
+	private static GameObject BuildLife(GameObject popups) {
+		GameObject go = Child(popups, "life");
+
+		for (int i = 0; i < 2; i++) {
+			GameObject slot = Child(go, "slot_" + (i + 1));
+			slot.AddComponent<BoxCollider>();
+			slot.AddComponent<ClickSender>();
+			BuyLifeSlot slot_cs = slot.AddComponent<BuyLifeSlot>();
+			slot_cs.background = Sprite(slot, "background", "life_slot_bg");
+			slot_cs.icon = Sprite(slot, "icon", "life_icon");
+			slot_cs.info = Label(slot, "info").gameObject;
+			slot_cs.price = Label(slot, "price").gameObject;
+		}
+
+		return go;
 	}
 
 	private static void BuildHud(GameObject root) {

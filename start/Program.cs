@@ -93,6 +93,18 @@ public static class Program
 				}
 			}
 		}
+		else if ((command == "press" || command == "release") && words.Length > 1)
+		{
+			GameObject target = Touched(rest);
+			if (target != null)
+			{
+				target.SendMessage("OnPress", command == "press", SendMessageOptions.DontRequireReceiver);
+				if (command == "release")
+				{
+					target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
 		else if (command == "hold" && words.Length > 2)
 		{
 			GameObject target = Touched(words[1]);
@@ -115,7 +127,7 @@ public static class Program
 		}
 		else
 		{
-			System.Console.WriteLine("commands: wait S | click NAME | hold NAME S | dblclick NAME | send NAME METHOD [ARG...] | show [NAME] | state | scene map | scene blitz FACES | quit");
+			System.Console.WriteLine("commands: wait S | click NAME | hold NAME S | press NAME | release NAME | dblclick NAME | send NAME METHOD [ARG...] | show [NAME] | state | scene map | scene blitz FACES | quit");
 		}
 	}
 
@@ -216,6 +228,10 @@ public static class Program
 		foreach (Console console in go.GetComponents<Console>())
 		{
 			text.Append(console.enabled ? " console=on" : " console=off");
+		}
+		foreach (Renderer renderer in go.GetComponents<Renderer>())
+		{
+			text.Append(renderer.enabled ? " renderer=on" : " renderer=off");
 		}
 		text.Append('\n');
 		for (int i = 0; i < go.transform.childCount; i++)

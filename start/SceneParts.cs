@@ -25,6 +25,22 @@ public static class SceneParts
 	}
 
 	/// <summary>
+	/// The tutorial boxes "tutorial_boxes" (a click area with two box renderers) reporting to the
+	/// tutorial panel, which turns them off.
+	/// </summary>
+	public static TutorialBoxesManager TutorialBoxes(GameObject parent, PreLevelTutorialPanelManager panel)
+	{
+		GameObject go = Child(parent, "tutorial_boxes");
+		go.AddComponent<BoxCollider>();
+		TutorialBoxesManager boxes = go.AddComponent<TutorialBoxesManager>();
+		boxes.box1 = Child(go, "box_1").AddComponent<Renderer>();
+		boxes.box2 = Child(go, "box_2").AddComponent<Renderer>();
+		boxes.panelManager = panel;
+		panel.boxesManager = boxes;
+		return boxes;
+	}
+
+	/// <summary>
 	/// An asset from the start, so nothing wired into it wakes up; its copies are live objects.
 	/// </summary>
 	public static GameObject Prefab(string name)

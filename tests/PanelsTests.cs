@@ -27,6 +27,8 @@ public class PanelsTests
 
 	private static string Text(string path) => F(path).GetComponent<UILabel>().text;
 
+	private static string Sprite(string path) => F(path).GetComponent<UISprite>().spriteName;
+
 	private static Color Tint(string path) => F(path).GetComponent<UIWidget>().color;
 
 	private static bool Checked(string path) => F(path).GetComponent<UICheckbox>().isChecked;
@@ -183,95 +185,40 @@ public class PanelsTests
 	}
 
 	[Fact]
-	public void BoosterSelectorShowsItsLookAndATipWhileHeld()
+	public void PreLevelPanelsPickBoostersByTheirLooksAndTheTutorialCountsSteps()
 	{
 		Map();
-		GameObject go = new GameObject("booster");
-		go.SetActive(false);
-		go.AddComponent<BoxCollider>();
-		go.AddComponent<ClickSender>();
-		BoosterSelector b = go.AddComponent<BoosterSelector>();
-		b.booster_icon = Add<UISprite>(go, "icon");
-		b.coin_icon = Add<UISprite>(go, "coin");
-		b.label = Add<UILabel>(go, "label");
-		b.selected_bg = Add<UISprite>(go, "selected");
-		b.price_go = Add<UILabel>(go, "price").gameObject;
-		b.checkbox_go = Add<UISprite>(go, "checkbox").gameObject;
-		GameObject tip = new GameObject("tip");
-		tip.SetActive(false);
-		TipPrice t = tip.AddComponent<TipPrice>();
-		t.title_txt = Add<UILabel>(tip, "title");
-		t.price_txt = Add<UILabel>(tip, "tip_price");
-		t.info_txt = Add<UILabel>(tip, "info");
-		t.icon = Add<UISprite>(tip, "tip_icon");
-		Engine.MakePrefab(tip);
-		tip.SetActive(true);
-		b.tip_pf = tip;
-		b.item_name = "extra_joker";
-		b.tablet_mode = true;
-
-		b.Init();
-		Assert.Equal("booster_icon_joker", b.booster_icon.spriteName);
-		Assert.NotNull(F("booster/price"));
-		b.already_owned = true;
-		b.Init();
-		Assert.NotNull(F("booster/checkbox"));
-		Assert.False(b.label.enabled);
-
-		Engine.RunFrames(1);
-		go.SendMessage("OnPress", true);
 		Engine.RunSeconds(1f);
-		Assert.Equal("Extra joker", Text("booster/tip/title"));
-		Assert.Equal("15", Text("booster/tip/tip_price"));
-		Assert.Equal("Adds a joker to your deck.", Text("booster/tip/info"));
-		Assert.Equal("coin", F("booster/tip/tip_icon").GetComponent<UISprite>().spriteName);
-		go.SendMessage("OnPress", false);
-		go.SendMessage("OnClick");
-		Assert.Null(F("booster/tip"));
+		Click("Level13");
+		Engine.RunFrames(1);
+		Assert.Equal(6, F("pre_level_puzzle").GetComponentsInChildren<BoosterSelector>().Length);
+		Assert.Equal("booster_icon_joker", Sprite("booster_extra_joker/booster_icon"));
+		Assert.Equal("booster_icon_5_cards", Sprite("booster_extra_cards/booster_icon"));
+		Assert.NotNull(F("booster_extra_joker/price/coin_icon"));
+		Assert.Null(F("booster_extra_joker/checkbox"));
+		Assert.NotNull(F("booster_extra_cards/checkbox"));
+		Assert.Null(F("booster_extra_cards/price"));
+		Assert.Equal(1.4f, F("booster_extra_joker/booster_icon").transform.localScale.x, 3);
 
-		b.GrayMe(false);
-		Assert.NotNull(F("booster/price"));
-		Assert.True(b.label.enabled);
-		b.GrayBoosterSprites(true);
-		Assert.Equal(0.5f, b.booster_icon.alpha);
+		F("booster_extra_cards").SendMessage("GrayMe", false);
+		Assert.NotNull(F("booster_extra_cards/price/label"));
+		Assert.Null(F("booster_extra_cards/checkbox"));
+		F("booster_extra_cards").SendMessage("GrayBoosterSprites", true);
+		Assert.Equal(0.5f, F("booster_extra_cards/booster_icon").GetComponent<UISprite>().alpha);
+
+		PreLevelTutorialPanelManager tutorial = F("pre_level_puzzle").GetComponent<PreLevelTutorialPanelManager>();
+		Click("pre_level_puzzle/tutorial_boxes");
+		Assert.Equal(1, tutorial.stepsDone);
+		Assert.False(F("pre_level_puzzle/tutorial_boxes/box_1").GetComponent<Renderer>().enabled);
+		Click("pre_level_puzzle/tutorial_circle");
+		Assert.Equal(2, tutorial.stepsDone);
+
+		F("PopUpsController").SendMessage("ShowPanel", "pre_level_puzzle_tablet");
+		Assert.Equal(Vector3.one, F("pre_level_puzzle_tablet/booster_extra_joker/booster_icon").transform.localScale);
 	}
 
 	[Fact]
-	public void BoosterSlotSpriteNamesForEachBoosterOnTabletAndMobileHideAndLock()
-	{
-		Map();
-		BoosterSlot slot = new GameObject("slot").AddComponent<BoosterSlot>();
-		slot.boosterIcon = Add<UISprite>(slot.gameObject, "icon");
-		slot.backgroundSprite = Add<UISprite>(slot.gameObject, "bg");
-		slot.HideBooster();
-		string[] pairs = {
-			"extra_cards:add_5_cards", "extra_joker:joker", "save_card:save_card", "wild_card:wild",
-			"extra_time:time_15", "start_with_joker:joker", "unlock_all_slotes:unlock_slotes",
-			"add_jokers:joker", "add_cards_and_joker:add_5_cards", "unknown:"
-		};
-		foreach (string pair in pairs)
-		{
-			string[] p = pair.Split(':');
-			slot.tablet_mode = true;
-			slot.ShowBooster(p[0]);
-			Assert.Equal("pre_level_" + p[1], slot.boosterIcon.spriteName);
-			slot.tablet_mode = false;
-			slot.ShowBooster(p[0]);
-			Assert.Equal("pre_level_" + p[1] + "_mobile", slot.boosterIcon.spriteName);
-		}
-		Assert.True(slot.boosterIcon.enabled);
-		slot.HideBooster();
-		Assert.False(slot.boosterIcon.enabled);
-		slot.Lock();
-		Assert.Equal("selected_booster_bg_disabled", slot.backgroundSprite.spriteName);
-		Assert.Equal(0.5f, slot.backgroundSprite.alpha);
-		slot.Unlock();
-		Assert.Equal("selected_booster_bg", slot.backgroundSprite.spriteName);
-		Assert.Equal(1f, slot.backgroundSprite.alpha);
-	}
-
-	[Fact]
-	public void BuySlotsDressAndALifeSlotDisables()
+	public void BuySlotsDressWithTheirCurrencyIcon()
 	{
 		OpenShop("buy_cash");
 		Assert.NotNull(F("buy_cash/slot_1/cash_icon"));
@@ -280,21 +227,24 @@ public class PanelsTests
 		Assert.Equal("7", Text("buy_cash/slot_1/info"));
 		Assert.Null(F("buy_cash/slot_1/cash_icon"));
 		Assert.NotNull(F("buy_cash/slot_1/coin_icon"));
+	}
 
-		GameObject go = new GameObject("life");
-		BoxCollider collider = go.AddComponent<BoxCollider>();
-		BuyLifeSlot life = go.AddComponent<BuyLifeSlot>();
-		life.info = Add<UILabel>(go, "info").gameObject;
-		life.price = Add<UILabel>(go, "price").gameObject;
-		life.background = Add<UISprite>(go, "bg");
-		life.icon = Add<UISprite>(go, "icon");
-		life.DressMe("1 life", "9");
-		Assert.Equal("1 life", Text("life/info"));
-		life.Disable();
-		Assert.False(collider.enabled);
-		Assert.Equal(0.5f, life.icon.alpha);
-		life.DressMe("2 lives", "15");
-		Assert.Equal(1f, life.background.alpha);
+	[Fact]
+	public void LifePanelSlotsDressAndADisabledOneDimsAndTakesNoClicks()
+	{
+		JsonNode data = Data();
+		data["player"]["lives"] = 0;
+		TestScenes.Open("map", data);
+		Engine.RunSeconds(1f);
+		Click("Level13");
+		Engine.Send(F("life/slot_1"), "DressMe", new[] { "1 life", "9" });
+		Assert.Equal("1 life", Text("life/slot_1/info"));
+		Assert.Equal("9", Text("life/slot_1/price"));
+		F("life/slot_1").SendMessage("Disable");
+		Assert.False(F("life/slot_1").GetComponent<BoxCollider>().enabled);
+		Assert.Equal(0.5f, Tint("life/slot_1/icon").a);
+		Engine.Send(F("life/slot_1"), "DressMe", new[] { "2 lives", "15" });
+		Assert.Equal(1f, Tint("life/slot_1/background").a);
 	}
 
 	[Fact]
@@ -427,59 +377,50 @@ public class PanelsTests
 	}
 
 	[Fact]
-	public void TutorialBoxesAndCirclesReportToTheirPanelsAndTextPanelIsSet()
-	{
-		Map();
-		GameObject go = new GameObject("tutorial");
-		go.SetActive(false);
-		PreLevelTutorialPanelManager pre = go.AddComponent<PreLevelTutorialPanelManager>();
-		TutorialPanelManager inLevel = go.AddComponent<TutorialPanelManager>();
-		TutorialBoxesManager boxes = Add<TutorialBoxesManager>(go, "boxes");
-		boxes.box1 = boxes.gameObject.AddComponent<Renderer>();
-		boxes.panelManager = pre;
-		pre.boxesManager = boxes;
-		inLevel.boxesManager = boxes;
-		TutorialCircleManager circle = Add<TutorialCircleManager>(go, "circle");
-		circle.panelManager = pre;
-		TutorialCircleManagerInLevel inCircle = Add<TutorialCircleManagerInLevel>(go, "in_circle");
-		inCircle.panelManager = inLevel;
-		TutorialTextPanelManager text = Add<TutorialTextPanelManager>(go, "text");
-		text.title = Add<UILabel>(text.gameObject, "title");
-		text.description = Add<UILabel>(text.gameObject, "description");
-		text.background = Add<UISprite>(text.gameObject, "background");
-		go.SetActive(true);
-		Engine.RunFrames(1);
-
-		Click("tutorial/boxes");
-		Assert.Equal(1, pre.stepsDone);
-		Assert.False(boxes.box1.enabled);
-		boxes.EnableBoxRenderers();
-		Click("tutorial/circle");
-		Assert.Equal(2, pre.stepsDone);
-		Assert.False(boxes.box1.enabled);
-		boxes.EnableBoxRenderers();
-		Click("tutorial/in_circle");
-		Assert.Equal(1, inLevel.stepsDone);
-		Assert.False(boxes.box1.enabled);
-
-		text.SetTitle("Title");
-		text.SetDescription("Match a card");
-		Assert.Equal("Title", Text("tutorial/text/title"));
-		Assert.Equal("Match a card", Text("tutorial/text/description"));
-		Assert.Equal(new Vector3(280f, 120f, 1f), text.background.transform.localScale);
-	}
-
-	[Fact]
-	public void LevelNumberIngameShowsTheLevelInPlay()
+	public void TableHudShowsTheLevelItsBoostersAndTutorialText()
 	{
 		Map();
 		Engine.RunSeconds(1f);
-		Click("Level13");
-		GameObject go = new GameObject("level_number");
-		go.SetActive(false);
-		go.AddComponent<LevelNumberIngame>().number = Add<UILabel>(go, "number");
-		go.SetActive(true);
+		Click("Level5");
+		Program.OpenScene("blitz", "A,2,3");
 		Engine.RunFrames(1);
-		Assert.Equal("13", Text("level_number/number"));
+		Assert.Equal("5", Text("hud_game/level_number/number"));
+
+		BoosterSlot slot = F("hud_game/booster_slot_1").GetComponent<BoosterSlot>();
+		string[] pairs = {
+			"extra_cards:add_5_cards", "extra_joker:joker", "save_card:save_card", "wild_card:wild",
+			"extra_time:time_15", "start_with_joker:joker", "unlock_all_slotes:unlock_slotes",
+			"add_jokers:joker", "add_cards_and_joker:add_5_cards", "unknown:"
+		};
+		foreach (string pair in pairs)
+		{
+			string[] p = pair.Split(':');
+			slot.SendMessage("ShowBooster", p[0]);
+			Assert.Equal("pre_level_" + p[1] + "_mobile", Sprite("booster_slot_1/booster_icon"));
+			slot.tablet_mode = true;
+			slot.SendMessage("ShowBooster", p[0]);
+			Assert.Equal("pre_level_" + p[1], Sprite("booster_slot_1/booster_icon"));
+			slot.tablet_mode = false;
+		}
+		slot.SendMessage("HideBooster");
+		Assert.False(slot.boosterIcon.enabled);
+		slot.SendMessage("Lock");
+		Assert.Equal("selected_booster_bg_disabled", Sprite("booster_slot_1/background"));
+		Assert.Equal(0.5f, Tint("booster_slot_1/background").a);
+		slot.SendMessage("Unlock");
+		Assert.Equal("selected_booster_bg", Sprite("booster_slot_1/background"));
+		Assert.Equal(1f, Tint("booster_slot_1/background").a);
+
+		F("hud_game/tutorial_text").SendMessage("SetTitle", "Hi");
+		Assert.Equal("Hi", Text("tutorial_text/title"));
+		Assert.Equal(new Vector3(280f, 120f, 1f), F("tutorial_text/background").transform.localScale);
+		Click("hud_game/tutorial/tutorial_circle");
+		Assert.Equal(1, F("hud_game/tutorial").GetComponent<TutorialPanelManager>().stepsDone);
+		Assert.False(F("tutorial/tutorial_boxes/box_1").GetComponent<Renderer>().enabled);
+
+		TestScenes.Open("blitz", null, "A");
+		Engine.RunFrames(1);
+		Assert.Null(F("hud_game/level_number"));
+		Assert.Empty(Engine.Errors);
 	}
 }

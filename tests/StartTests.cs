@@ -28,6 +28,14 @@ public class StartTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	[Fact]
+	public void PressAndReleaseShowThenRemoveAHeldBoostersTip()
+	{
+		string text = Run("wait 1\nclick Level13\nwait 1\npress booster_extra_joker\nwait 1\nshow booster_extra_joker/tip\nrelease booster_extra_joker\nshow booster_extra_joker/tip\nquit\n");
+		Assert.Contains("title_txt label=\"Extra joker\"\n  price_txt label=\"15\"\n  info_txt label=\"Adds a joker to your deck.\"\n  icon sprite=coin", text);
+		Assert.Contains("no active object named booster_extra_joker/tip", text);
+	}
+
 	private static string Run(string commands)
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER_DATA", null);
