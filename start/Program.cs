@@ -93,6 +93,18 @@ public static class Program
 				}
 			}
 		}
+		else if ((command == "press" || command == "release") && words.Length > 1)
+		{
+			GameObject target = Touched(rest);
+			if (target != null)
+			{
+				target.SendMessage("OnPress", command == "press", SendMessageOptions.DontRequireReceiver);
+				if (command == "release")
+				{
+					target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
 		else if (command == "hold" && words.Length > 2)
 		{
 			GameObject target = Touched(words[1]);
@@ -125,7 +137,7 @@ public static class Program
 		}
 		else
 		{
-			System.Console.WriteLine("commands: wait S | click NAME | hold NAME S | dblclick NAME | drag NAME DX DY | send NAME METHOD [ARG...] | show [NAME] | state | scene map | scene blitz FACES | quit");
+			System.Console.WriteLine("commands: wait S | click NAME | hold NAME S | press NAME | release NAME | dblclick NAME | drag NAME DX DY | send NAME METHOD [ARG...] | show [NAME] | state | scene map | scene blitz FACES | quit");
 		}
 	}
 
@@ -138,9 +150,13 @@ public static class Program
 		target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 	}
 
-	/// <summary>Like the UI camera, a click reaches no object whose collider is off.</summary>
+	/// <summary>
+	/// Like the UI camera, a touch reaches no object whose collider is off; it comes in a frame's
+	/// Update, after the Start of what was shown since the last frame.
+	/// </summary>
 	private static GameObject Touched(string name)
 	{
+		Engine.StartPending();
 		GameObject target = Target(name);
 		Collider collider = target == null ? null : target.GetComponent<Collider>();
 		if (collider != null && !collider.enabled)
@@ -226,6 +242,10 @@ public static class Program
 		foreach (Console console in go.GetComponents<Console>())
 		{
 			text.Append(console.enabled ? " console=on" : " console=off");
+		}
+		foreach (Renderer renderer in go.GetComponents<Renderer>())
+		{
+			text.Append(renderer.enabled ? " renderer=on" : " renderer=off");
 		}
 		text.Append('\n');
 		for (int i = 0; i < go.transform.childCount; i++)

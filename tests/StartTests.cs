@@ -25,4 +25,12 @@ public class StartTests
 		Assert.Equal(new[] { 11, 7 }, cards.key_cards.ConvertAll(card => card.id));
 		Assert.Empty(Engine.Errors);
 	}
+
+	[Fact]
+	public void PressAndReleaseShowThenRemoveAHeldBoostersTip()
+	{
+		string text = TestScenes.Run("wait 1\nclick Level13\npress booster_extra_joker\nwait 1\nshow booster_extra_joker/tip\nrelease booster_extra_joker\nshow booster_extra_joker/tip\nquit\n");
+		Assert.Contains("title_txt label=\"Extra joker\"\n  price_txt label=\"15\"\n  info_txt label=\"Adds a joker to your deck.\"\n  icon sprite=coin", text);
+		Assert.Contains("no active object named booster_extra_joker/tip", text);
+	}
 }

@@ -87,16 +87,8 @@ namespace UnityEngine
 			Time.deltaTime = FrameTime;
 			Time.time += FrameTime;
 
-			List<MonoBehaviour> live = Behaviours();
-			foreach (MonoBehaviour mb in live)
-			{
-				if (!mb._started && Runs(mb))
-				{
-					mb._started = true;
-					CallMethod(mb, "Start", null, false);
-				}
-			}
-			foreach (MonoBehaviour mb in live)
+			StartPending();
+			foreach (MonoBehaviour mb in Behaviours())
 			{
 				if (mb._started && Runs(mb))
 				{
@@ -132,6 +124,19 @@ namespace UnityEngine
 				if (!co.done)
 				{
 					Advance(co);
+				}
+			}
+		}
+
+		/// <summary>Calls Start on what has not started yet, as the engine does before a frame's Update.</summary>
+		public static void StartPending()
+		{
+			foreach (MonoBehaviour mb in Behaviours())
+			{
+				if (!mb._started && Runs(mb))
+				{
+					mb._started = true;
+					CallMethod(mb, "Start", null, false);
 				}
 			}
 		}
