@@ -98,10 +98,13 @@ public static class Program
 			GameObject target = Touched(rest);
 			if (target != null)
 			{
-				target.SendMessage("OnPress", command == "press", SendMessageOptions.DontRequireReceiver);
-				if (command == "release")
+				if (command == "press")
 				{
-					target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+					target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				}
+				else
+				{
+					Release(target);
 				}
 			}
 		}
@@ -146,6 +149,12 @@ public static class Program
 	{
 		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		Engine.RunSeconds(Math.Max(seconds, Engine.FrameTime));
+		Release(target);
+	}
+
+	/// <summary>The UI kit's release of a press, then its click.</summary>
+	private static void Release(GameObject target)
+	{
 		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 	}

@@ -87,8 +87,9 @@ namespace UnityEngine
 			Time.deltaTime = FrameTime;
 			Time.time += FrameTime;
 
-			StartPending();
-			foreach (MonoBehaviour mb in Behaviours())
+			List<MonoBehaviour> live = Behaviours();
+			StartPending(live);
+			foreach (MonoBehaviour mb in live)
 			{
 				if (mb._started && Runs(mb))
 				{
@@ -131,7 +132,12 @@ namespace UnityEngine
 		/// <summary>Calls Start on what has not started yet, as the engine does before a frame's Update.</summary>
 		public static void StartPending()
 		{
-			foreach (MonoBehaviour mb in Behaviours())
+			StartPending(Behaviours());
+		}
+
+		private static void StartPending(List<MonoBehaviour> live)
+		{
+			foreach (MonoBehaviour mb in live)
 			{
 				if (!mb._started && Runs(mb))
 				{
@@ -370,7 +376,7 @@ namespace UnityEngine
 		/// </summary>
 		internal static bool CallMethod(object target, string name, object value, bool withValue)
 		{
-			List<MethodInfo> methods = Methods(target, name).Where(m => m.GetParameters().Length <= 1).ToList();
+			IEnumerable<MethodInfo> methods = Methods(target, name).Where(m => m.GetParameters().Length <= 1);
 			MethodInfo method = methods.FirstOrDefault(m => m.GetParameters().Length == 0 || !withValue || value == null ||
 				Accepts(m.GetParameters()[0].ParameterType, value)) ?? methods.FirstOrDefault();
 			if (method == null)
