@@ -44,6 +44,7 @@ public class BuyCash : MonoBehaviour {
 		for (int i=0;i<_slots.Length;i++) {
 			// Выполнить поиск валюты и стоимости продукта, MP-414
 			int ps = (_product_start_index + i);
+			price_value = string.Empty;
 			string sku = AppConfig.Instance.PRODUCT_ID + ps;
 
 			Debug.Log("[BuyCash] [Start] --> google_sku_info = "+AppModel.Instance.google_sku_info.Count);

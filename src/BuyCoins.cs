@@ -45,6 +45,7 @@ public class BuyCoins : MonoBehaviour {
 		for (int i=0;i<_slots.Length;i++) {
 			// Выполнить поиск валюты и стоимости продукта, MP-414
 			int ps = (_product_start_index + i);
+			price_value = "0";
 
 			string sku = AppConfig.Instance.PRODUCT_ID + ps.ToString();
 

@@ -24,7 +24,8 @@ public class BuyLifeSlot : MonoBehaviour {
 		_info.text 	= info_s;
 		_price.text = price_s;
 		
-		// Resets the half alpha that Disable may have left from an earlier use.
+		// Undoes what Disable may have left from an earlier use: the collider off and the half alpha.
+		this.gameObject.GetComponent<BoxCollider>().enabled = true;
 		this.icon.alpha = 1;
 		this.background.alpha = 1;
 		this._info.alpha = 1;

@@ -864,7 +864,7 @@ public class Card : MonoBehaviour {
 		FadeAway(0.2f);
 
 		//add points
-		GameObject points = NGUITools.AddChild(gameObject, flying_points_pf); 
+		GameObject points = NGUITools.AddChild(cont, flying_points_pf); 
 		points.transform.localPosition += new Vector3(0f, 40f*AppConfig.Instance.dialogsMulty, 0f);
 		FlyingPoints fp_cs = points.GetComponent<FlyingPoints>();
 		fp_cs.DressMe(sparams["score"].ToString());

@@ -6,11 +6,14 @@ public class CashIcon : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		// Subscribes before the first refresh so no update is missed; OnDisable unsubscribes, but
-		// re-enabling does not subscribe again.
-		PlayerModel.Instance.DataUpdate += UpdateCash;
 		UpdateCash();
 	
+	}
+
+	// Subscribes on each enable, before the first refresh, so no update is missed; OnDisable unsubscribes.
+	void OnEnable()
+	{
+		PlayerModel.Instance.DataUpdate += UpdateCash;
 	}
 
 	

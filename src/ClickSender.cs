@@ -132,7 +132,8 @@ public class ClickSender : MonoBehaviour {
 			}
 		}
 		
-		// Reset here, not in OnPress, so the click can read the press length first.
+		// Reset here and on the next press down, not on release, so the click can read the press
+		// length first; a press released off the object gets no click.
 		_pressed_time = 0f;
 		_hold_sent = false;
 		
@@ -141,6 +142,10 @@ public class ClickSender : MonoBehaviour {
 	void OnPress(bool isDown)
 	{
 		_is_down = isDown;
+		if (isDown) {
+			_pressed_time = 0f;
+			_hold_sent = false;
+		}
 		
 		click_sender_event.bool_var = isDown;
 		

@@ -753,7 +753,7 @@ public class Intro : MonoBehaviour {
 		
 		// Friends' markers are placed for levels above the player's max. The levels list is
 		// 0-based, hence i-1.
-		for (int i=(PlayerModel.Instance.player.max_level+1); i<levels_libraryJSON["levels"].list.Count; i++) {
+		for (int i=(PlayerModel.Instance.player.max_level+1); i<=levels_libraryJSON["levels"].list.Count; i++) {
 			if (PlayerModel.Instance.friendsToLevels.ContainsKey(i)) {
 				
 				GameObject levelPlaceHolder = NGUITools.AddChild (levelsContainer.gameObject, levelPlaceHolder_pf);

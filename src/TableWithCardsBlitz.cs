@@ -60,9 +60,9 @@ public class TableWithCardsBlitz : TableWithCards
 		if (!_start_animation_finished)
 		{
 			// Spreads the start delays so the last card finishes when the table animation ends: a
-			// 2s table, 0.5s card and 6 cards give 0.25s steps, the last card starting at 1.25s.
-			// Zero cards divides by zero.
-			float total_delay = (AppConfig.Instance.Start_table_animation_duration - AppConfig.Instance.Start_single_card_animation_duration) / _tcc_cs.CardsQuantity();
+			// 2s table, 0.5s card and 6 cards give 0.3s steps, the last card starting at 1.5s. A
+			// single card starts at once.
+			float total_delay = (AppConfig.Instance.Start_table_animation_duration - AppConfig.Instance.Start_single_card_animation_duration) / Mathf.Max(_tcc_cs.CardsQuantity() - 1, 1);
 			int counted = _tcc_cs.CardsQuantity();
 			
 			for (int i = 0; i < _cards_quantity; i++)

@@ -139,7 +139,7 @@ public class CardTests
 		Assert.Equal(new Vector3(first.iks, first.igrek, 0f), first.transform.localPosition);
 		Assert.True(first.activated);
 		Assert.NotEqual(new Vector3(last.iks, last.igrek, 0f), last.transform.localPosition);
-		Engine.RunSeconds(1f);
+		Engine.RunSeconds(1.1f);
 		Assert.False(LevelModel.Instance.paused);
 		Assert.Equal(new Vector3(last.iks, last.igrek, 0f), last.transform.localPosition);
 
@@ -152,11 +152,11 @@ public class CardTests
 
 		Card gone = C(2);
 		gone.CardDisap(false);
-		Assert.Equal("20", GameObject.Find("Card2/flying_points").GetComponent<UILabel>().text);
-		C(3).CardDisap(false, 0, true);
-		Assert.Equal("100", GameObject.Find("Card3/flying_points").GetComponent<UILabel>().text);
+		Assert.Equal("20", GameObject.Find("card_disap_anim/flying_points").GetComponent<UILabel>().text);
 		Engine.RunSeconds(1f);
 		Assert.False(gone.gameObject.activeSelf);
+		C(3).CardDisap(false, 0, true);
+		Assert.Equal("100", GameObject.Find("card_disap_anim/flying_points").GetComponent<UILabel>().text);
 
 		LevelModel.Instance.scoreLastAdded = 7;
 		Card card = GameObject.Find("Card4").GetComponent<Card>();

@@ -245,6 +245,7 @@ public class PanelsTests
 		Assert.Equal(0.5f, Tint("life/slot_1/icon").a);
 		Engine.Send(F("life/slot_1"), "DressMe", new[] { "2 lives", "15" });
 		Assert.Equal(1f, Tint("life/slot_1/background").a);
+		Assert.True(F("life/slot_1").GetComponent<BoxCollider>().enabled);
 	}
 
 	[Fact]
@@ -258,6 +259,13 @@ public class PanelsTests
 		PlayerModel.Instance.player.cash = 90;
 		PlayerModel.Instance.Updated();
 		Assert.Equal("90", Text(CashLabel));
+
+		GameObject hud = F("HUD");
+		hud.SetActive(false);
+		hud.SetActive(true);
+		PlayerModel.Instance.player.cash = 95;
+		PlayerModel.Instance.Updated();
+		Assert.Equal("95", Text(CashLabel));
 	}
 
 	[Fact]
@@ -344,6 +352,13 @@ public class PanelsTests
 		ClickSender cs = Sender(events);
 		Program.Press(cs.gameObject, 0.5f);
 		Assert.Equal(new[] { "press True", "press False", "click" }, events);
+		events.Clear();
+		// Released off the object: no click, and the next short press is timed on its own.
+		cs.SendMessage("OnPress", true);
+		Engine.RunSeconds(0.4f);
+		cs.SendMessage("OnPress", false);
+		Program.Press(cs.gameObject, 0.4f);
+		Assert.Equal(new[] { "press True", "press False", "press True", "press False", "click" }, events);
 		events.Clear();
 		Program.Press(cs.gameObject, 0.7f);
 		Assert.Contains("hold", events);
