@@ -53,7 +53,7 @@ public class Card : MonoBehaviour {
 	public int id; //ID of the card. How we determine it.
 
 	public delegate void SendClick(Card this_card);
-	SendClick kc;
+	public event SendClick MouseOver;
 
 	//These parameters may change.
 	int _over_cards; //Num of cards that cover this. If over_cards >0; => inactive
@@ -122,30 +122,6 @@ public class Card : MonoBehaviour {
 			card_face_cont_pf.wild.MakePixelPerfect();
 			card_face_cont_pf.uncovered_pf.MakePixelPerfect();
 
-	}
-
-	/// <summary>
-	/// Lock-free add/remove: CompareExchange swaps in the combined delegate only if kc is still the
-	/// value that was read, otherwise the loop retries with the newer value. Removing a handler
-	/// that was never added leaves kc unchanged.
-	/// </summary>
-	public event SendClick MouseOver {
-		add {
-			SendClick eh = kc;
-			SendClick prev;
-			do {
-				prev = eh;
-				eh = System.Threading.Interlocked.CompareExchange<SendClick>(ref kc, (SendClick)System.Delegate.Combine(prev, value), eh);
-			} while (eh != prev);
-		}
-		remove {
-			SendClick eh = kc;
-			SendClick prev;
-			do {
-				prev = eh;
-				eh = System.Threading.Interlocked.CompareExchange<SendClick>(ref kc, (SendClick)System.Delegate.Remove(prev, value), eh);
-			} while (eh != prev);
-		}
 	}
 
 	//================================================================================
@@ -407,8 +383,8 @@ public class Card : MonoBehaviour {
 	/// Killed cards no longer forward clicks.
 	/// </summary>
 	void OnClick(){
-		if(kc != null && !killed){
-			kc(this);
+		if(MouseOver != null && !killed){
+			MouseOver(this);
 		}
 	}
 
