@@ -96,9 +96,9 @@ public class Intro : MonoBehaviour {
 	
 	private       RemoteManager _remote_manager;
 	
-	private       float            lastMapPart            = (float)1.0;
-	private       float            lastMapTest            = (float)-1;
-	private       float            mapTestDelta           = (float)0.5;
+	private       float            lastMapPart            = 1.0f;
+	private       float            lastMapTest            = -1f;
+	private       float            mapTestDelta           = 0.5f;
 		
 	void Start () {
 		tr = transform;
@@ -110,7 +110,7 @@ public class Intro : MonoBehaviour {
 		
 		NGUITools.SetActive(_pop_ups_controller_cs.waiting.gameObject, true);
 		_pop_ups_controller_cs.waiting.isActive = true;
-		_pop_ups_controller_cs.waiting.FadeOut((float)0.04, (float)2.0);
+		_pop_ups_controller_cs.waiting.FadeOut(0.04f, 2.0f);
 		
 		StartCoroutine(Init());
 	}
@@ -206,7 +206,7 @@ public class Intro : MonoBehaviour {
 		map_tex_height = assetPic1.height * AppConfig.Instance.pixelSize;
 		
 		// стретчиим карту по высоте экрана
-		float corrector = ((float)AppConfig.Instance.screenHeight) / ((float)map_tex_height);
+		float corrector = AppConfig.Instance.screenHeight / map_tex_height;
 		map_tex_width = map_tex_width * corrector;
 		map_tex_height = map_tex_height * corrector;
 		
@@ -495,7 +495,7 @@ public class Intro : MonoBehaviour {
 			
 			// Scales the slice so that its height matches the screen height. The width keeps the
 			// aspect ratio.
-			float corrector = ((float)AppConfig.Instance.screenHeight * AppConfig.Instance.pixelSize) / ((float)resultHeight);
+			float corrector = (AppConfig.Instance.screenHeight * AppConfig.Instance.pixelSize) / resultHeight;
 			resultWidth = resultWidth * corrector;
 			resultHeight = resultHeight * corrector;			
 		}
@@ -561,7 +561,7 @@ public class Intro : MonoBehaviour {
 		// mapMulty is placeHoldersMulty with a per-device trim. Unknown devices use the untrimmed
 		// value.
 		if(retinaProAtlasController.currentDeviceName == "android720"){
-			mapMulty = (float)1*placeHoldersMulty;
+			mapMulty = placeHoldersMulty;
 		}else if(retinaProAtlasController.currentDeviceName == "android600"){
 			mapMulty = 0.9995f*placeHoldersMulty;
 		}else if(retinaProAtlasController.currentDeviceName == "android1080"){
@@ -571,7 +571,7 @@ public class Intro : MonoBehaviour {
 		}else if(retinaProAtlasController.currentDeviceName == "iPad@2x"){
 			mapMulty = 0.999f*placeHoldersMulty;
 		}else{
-			mapMulty = (float)1*placeHoldersMulty;
+			mapMulty = placeHoldersMulty;
 		}
 		
 		_levels = new Dictionary<int, LevelPlaceholder>();
@@ -610,7 +610,7 @@ public class Intro : MonoBehaviour {
 			}			
 			else if (num == PlayerModel.Instance.player.max_level) {
 				GameObject levelPlaceHolder = NGUITools.AddChild (levelsContainer.gameObject, levelPlaceHolder_pf);
-				Vector3 level_pos = new Vector3((float)vo["x"].n*mapMulty,(float)vo["y"].n*mapMulty,-1.0f);			
+				Vector3 level_pos = new Vector3(vo["x"].n*mapMulty,vo["y"].n*mapMulty,-1.0f);			
 				levelPlaceHolder.transform.localPosition = level_pos;
 				
 				LevelPlaceholder placeholderCS = levelPlaceHolder.GetComponent<LevelPlaceholder>();
@@ -624,7 +624,7 @@ public class Intro : MonoBehaviour {
 				_levels[num] = placeholderCS;
 				placeholderCS.SetLevelId(num);
 				
-				placeholderCS.MouseClick += new LevelPlaceholder.SendClick(StartLevel);
+				placeholderCS.MouseClick += StartLevel;
 				
 				placeholderCS.LookNew();
 				
@@ -676,7 +676,7 @@ public class Intro : MonoBehaviour {
 	        levelsAddedTop = endAreaNum;
         }
         
-        float startDelay = (float)0.1;
+        float startDelay = 0.1f;
         
         int workAreaNum = startAreaNum;
         
@@ -734,7 +734,7 @@ public class Intro : MonoBehaviour {
 		
 		int createdCounter = 0;	
 				
-		float startDelay = (float)0.1;
+		float startDelay = 0.1f;
 				
 		// Built from the top down, so the first pack contains the max level. If the current level
 		// was not in it, the highest marker becomes the focus fallback.
@@ -763,9 +763,9 @@ public class Intro : MonoBehaviour {
 					_levelsFriends[i] = placeholderCS;
 				}
 				
-				JSONObject jsonLevelData = (JSONObject) levels_libraryJSON["levels"].list[i-1];
+				JSONObject jsonLevelData = levels_libraryJSON["levels"].list[i-1];
 				
-				Vector3 level_pos = new Vector3((float) jsonLevelData["x"].n, (float) jsonLevelData["y"].n,0)*mapMulty;
+				Vector3 level_pos = new Vector3(jsonLevelData["x"].n, jsonLevelData["y"].n,0)*mapMulty;
 				level_pos.z = -1.0f;
 				
 				placeholderCS.transform.parent = levelsContainer;
@@ -819,9 +819,9 @@ public class Intro : MonoBehaviour {
 			placeholderCS.transform.parent = levelsContainer;
 
 			if(levels_libraryJSON["levels"].list.Count > i-1) {
-			    JSONObject jsonLevelData = (JSONObject) levels_libraryJSON["levels"].list[i-1];
+			    JSONObject jsonLevelData = levels_libraryJSON["levels"].list[i-1];
 				
-				Vector3 level_pos = new Vector3((float) jsonLevelData["x"].n*mapMulty, (float) jsonLevelData["y"].n*mapMulty, -1.0f);								
+				Vector3 level_pos = new Vector3(jsonLevelData["x"].n*mapMulty, jsonLevelData["y"].n*mapMulty, -1.0f);								
 				placeholderCS.transform.localPosition = level_pos;
 				
 				if (jsonLevelData["t"] != null) {
@@ -846,7 +846,7 @@ public class Intro : MonoBehaviour {
 			_levels[i] = placeholderCS;
 			placeholderCS.SetLevelId(i);
 			
-			placeholderCS.MouseClick += new LevelPlaceholder.SendClick(StartLevel);
+			placeholderCS.MouseClick += StartLevel;
 			
 			if (i == PlayerModel.Instance.player.max_level) {				
 				// Stars are keyed by level number minus one. If the max level already has stars,
@@ -859,11 +859,11 @@ public class Intro : MonoBehaviour {
 					// next level's spot, or 100 units right of the last one.
 					if(AppConfig.Instance.LEVEL_BATCHING_MAX > 0 && AppConfig.Instance.LEVEL_BATCHING_MAX == PlayerModel.Instance.player.max_level){						
 						if(levels_libraryJSON["levels"].list.Count > i) {
-							JSONObject jsonLevelData = (JSONObject) levels_libraryJSON["levels"].list[i];							
-							moreLevelsSign.transform.localPosition = new Vector3((float) jsonLevelData["x"].n, (float) jsonLevelData["y"].n,10.0f)*mapMulty;
+							JSONObject jsonLevelData = levels_libraryJSON["levels"].list[i];							
+							moreLevelsSign.transform.localPosition = new Vector3(jsonLevelData["x"].n, jsonLevelData["y"].n,10.0f)*mapMulty;
 						}else{							
-							JSONObject jsonLevelDataPrev = (JSONObject) levels_libraryJSON["levels"].list[i-1];
-							moreLevelsSign.transform.localPosition = new Vector3((float) jsonLevelDataPrev["x"].n+100, (float) jsonLevelDataPrev["y"].n,10.0f)*mapMulty;
+							JSONObject jsonLevelDataPrev = levels_libraryJSON["levels"].list[i-1];
+							moreLevelsSign.transform.localPosition = new Vector3(jsonLevelDataPrev["x"].n+100, jsonLevelDataPrev["y"].n,10.0f)*mapMulty;
 						}
 						NGUITools.SetActive(moreLevelsSign, true);
 					}
@@ -977,7 +977,7 @@ public class Intro : MonoBehaviour {
 			// opens once overall stars reach its threshold.
 			if (num <= AppConfig.Instance.TREASURES.Count && AppModel.Instance.areas_library[num-1].owned) {
 				GameObject chestObj = NGUITools.AddChild (levelsContainer.gameObject, chest_pf);
-				Vector3 chestPos = new Vector3((float)vo["x"].n, (float)vo["y"].n,0)*mapMulty;
+				Vector3 chestPos = new Vector3(vo["x"].n, vo["y"].n,0)*mapMulty;
 				chestPos.z = -1.0f;
 				chestObj.transform.localPosition = chestPos;
 				
@@ -1150,7 +1150,7 @@ public class Intro : MonoBehaviour {
 			
 			Vector3 next_point = new Vector3 (screenLeft, screenTop, 0);
 			
-			TweenAlpha.Begin(takenCoin, (float)1, (float)0);
+			TweenAlpha.Begin(takenCoin, 1f, 0f);
 			
 	        if (tween_cs != null) {
 				tween_cs.duration = 1;
@@ -1207,8 +1207,8 @@ public class Intro : MonoBehaviour {
 		Amf3Array data = new Amf3Array();		
 		
 		AMFRequest request = new AMFRequest(AppConfig.Instance.LIVE_SERVICE, AppConfig.Instance.GET_LIVES_METHOD, data);
-		request.successHandler += new OnResponseDelegate(OnRefreshLivesSuccess);
-		request.failHandler += new OnResponseDelegate(OnRefreshLivesFail);
+		request.successHandler += OnRefreshLivesSuccess;
+		request.failHandler += OnRefreshLivesFail;
 		
 		_remote_manager.Call(request);
 	}
@@ -1270,11 +1270,11 @@ public class Intro : MonoBehaviour {
 		    JSONObject levels_libraryJSON = new JSONObject(levels_data.text);
 
 			if(levels_libraryJSON["levels"].list.Count > PlayerModel.Instance.player.max_level) {
-			    JSONObject jsonLevelData = (JSONObject) levels_libraryJSON["levels"].list[PlayerModel.Instance.player.max_level];
-				moreLevelsSign.transform.localPosition = new Vector3((float) jsonLevelData["x"].n, (float) jsonLevelData["y"].n,10.0f)*mapMulty;				
+			    JSONObject jsonLevelData = levels_libraryJSON["levels"].list[PlayerModel.Instance.player.max_level];
+				moreLevelsSign.transform.localPosition = new Vector3(jsonLevelData["x"].n, jsonLevelData["y"].n,10.0f)*mapMulty;				
 			}else{
-				JSONObject jsonLevelDataPrev = (JSONObject) levels_libraryJSON["levels"].list[PlayerModel.Instance.player.max_level-1];
-				moreLevelsSign.transform.localPosition = new Vector3((float) jsonLevelDataPrev["x"].n+100, (float) jsonLevelDataPrev["y"].n,10.0f)*mapMulty;
+				JSONObject jsonLevelDataPrev = levels_libraryJSON["levels"].list[PlayerModel.Instance.player.max_level-1];
+				moreLevelsSign.transform.localPosition = new Vector3(jsonLevelDataPrev["x"].n+100, jsonLevelDataPrev["y"].n,10.0f)*mapMulty;
 			}
 			NGUITools.SetActive(moreLevelsSign, true);
 			return;
@@ -1296,8 +1296,8 @@ public class Intro : MonoBehaviour {
 			_pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("locationUnlock"));
 		}
 		
-		request.successHandler += new OnResponseDelegate(OnClaimAreaSuccess);
-		request.failHandler += new OnResponseDelegate(OnClaimAreFail);
+		request.successHandler += OnClaimAreaSuccess;
+		request.failHandler += OnClaimAreFail;
 		
 		_remote_manager.Call(request);
 	}
