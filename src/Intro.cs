@@ -518,17 +518,17 @@ public class Intro : MonoBehaviour {
 		}
 		
 		if(resultWidth != 0){
-			Vector3 scale = new Vector3(0.0f,0.0f,0.0f);
+			Vector3 position = new Vector3(0.0f,0.0f,0.0f);
 			// Position is (num-1) slice widths, less one unit per earlier seam. For example, num 3
 			// with width 1000 gives 2000 - 1 = 1999.
-			scale.x = (num-1)*map_tex_width*AppConfig.Instance.pixelSize;
+			position.x = (num-1)*map_tex_width*AppConfig.Instance.pixelSize;
 			
 			if(num>1){
-				scale.x = scale.x - (num-2);
+				position.x = position.x - (num-2);
 			}
 			
 			// Each slice gets its own z, which decreases with the slice number.
-			scale.z = _parts_quantity-num;
+			position.z = _parts_quantity-num;
 			
 			UITexture tex = NGUITools.AddWidget<UITexture> (texture_container);
 		    tex.material = new Material(Shader.Find("Unlit/Transparent Colored"));
@@ -537,7 +537,7 @@ public class Intro : MonoBehaviour {
 			}
 			tex.name = "Background" + num;
 			tex.transform.localScale = new Vector3(resultWidth, resultHeight, 0.0f);
-			tex.transform.localPosition = scale;
+			tex.transform.localPosition = position;
 
 			// Replaces the null reservation made by UpdateSlices.
 			if (_map_backgrounds.ContainsKey(num)) {
@@ -553,10 +553,10 @@ public class Intro : MonoBehaviour {
 
 	private void FindPlaceHolders() {
 		
-		float a = 1280 - 458;
-		// The x and y values in the levels file are scaled by the map height relative to a, so
-		// markers follow the stretched background.
-		placeHoldersMulty = AppConfig.Instance.pixelSize * map_tex_height / a;
+		float levelsMapHeight = 1280 - 458;
+		// The x and y values in the levels file are scaled by the map height relative to
+		// levelsMapHeight, so markers follow the stretched background.
+		placeHoldersMulty = AppConfig.Instance.pixelSize * map_tex_height / levelsMapHeight;
 		
 		// mapMulty is placeHoldersMulty with a per-device trim. Unknown devices use the untrimmed
 		// value.
@@ -1048,11 +1048,11 @@ public class Intro : MonoBehaviour {
 	}
 		
 	private void ThrowCoins(int coins, Vector3 point, bool spent = true) {		
-		GameObject levelPlaceHolder = NGUITools.AddChild (levelsContainer.gameObject, coin_pf);
+		GameObject coin = NGUITools.AddChild (levelsContainer.gameObject, coin_pf);
 		
-		_coins_award.Add(levelPlaceHolder);
+		_coins_award.Add(coin);
 		
-		levelPlaceHolder.transform.localPosition = point;
+		coin.transform.localPosition = point;
 		
 		int mul = 1;
 		
@@ -1063,7 +1063,7 @@ public class Intro : MonoBehaviour {
 
 		Vector3 next_point = new Vector3 (UnityEngine.Random.Range((point.x + 40*mul), (point.x + 60*mul)), UnityEngine.Random.Range ((point.y + 20), (point.y + 40)), 0);
 
-		TweenPosition tween = levelPlaceHolder.GetComponent<TweenPosition> ();
+		TweenPosition tween = coin.GetComponent<TweenPosition> ();
 		
 		if (tween != null) {
 			tween.duration = 0.1f;
