@@ -22,7 +22,7 @@ public class CardTests
 	}
 
 	[Fact]
-	public void Job1_CardState_FaceColourCoverUncoverAndHighlight()
+	public void CardState_FaceColourCoverUncoverAndHighlight()
 	{
 		TableWithCardsBlitz table = Table();
 		Card a = C(0);
@@ -54,7 +54,7 @@ public class CardTests
 	}
 
 	[Fact]
-	public void Job2_Obstacles_WaxCobwebWoodSandKeyAndCures()
+	public void Obstacles_WaxCobwebWoodSandKeyAndCures()
 	{
 		Table();
 		Card wax = C(0);
@@ -130,7 +130,7 @@ public class CardTests
 	}
 
 	[Fact]
-	public void Job3_Animations_DropLandFallFadeDisapMatchShakeTint()
+	public void Animations_DropLandFallFadeDisapMatchShakeTint()
 	{
 		TestScenes.Open("blitz", null, "A,2,3,K,Q,5");
 		Card first = C(0), fade = C(1), last = C(5);
@@ -179,7 +179,7 @@ public class CardTests
 	}
 
 	[Fact]
-	public void Job4_BlitzTable_LandsSelectsAndAnswers()
+	public void BlitzTable_LandsSelectsAndAnswers()
 	{
 		TableWithCardsBlitz table = Table();
 		Assert.Contains("face_num_big sprite=num_big_A", TestScenes.Show("Card0"));
